@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[Serializable]
+public class MoveData {
+	public Vector3 localMove;
+	public float speed;
+}
+public class TrapMove : MonoBehaviour
+{
+    public List<MoveData> moveTo;
+    public float speed;
+    public bool connect;
+    private Vector3 startPos;
+    private Vector3 targetPos;
+    private int roadMap;
+    private List<Vector3> worldMap;
+    private bool editstart;
+    private int moveIndex;
+	private bool countUp;
+	private float needWaitTime;
+	private int start;
+	private int end;
+	void Start() {
+		// An empty path disables the mover entirely.
+		if (moveTo.Count < 1) {
+			enabled = false;
+			return;
+		}
+		editstart = true;
+		moveIndex = 0;
+        startPos = transform.position;
+        if(moveTo.Count > 0) {
+            targetPos = transform.position + moveTo[0].localMove;
+            moveIndex++;
+			countUp = true;
+			start = 0;
+			end = 1;
+		}
+        roadMap = 0;
+        worldMap = new List<Vector3>();
+        // worldMap holds Count+1 absolute points: the start plus cumulative offsets. For offsets
+        // (2,0,0) and (0,3,0) it holds start, start+(2,0,0) and start+(2,3,0).
+        for (int i = 0;i< moveTo.Count + 1; i++) {
+            if(i == 0) {
+                worldMap.Add(startPos);
+            }
+            else {
+                worldMap.Add(worldMap[i-1] + moveTo[i - 1].localMove);
+            }
+        }
+
+		speed = moveTo[0].speed * ConstData.totalSppedEasy;
+	}
+
+	void FixedUpdate() {
+
+        if (moveTo.Count < 1) {
+            return;
+        }
+
+        if (needWaitTime > 0f) {
+            needWaitTime -= Time.deltaTime;
+            return;
+        }
+
+        if (moveTo.Count >= 1) {
+			// Within 0.05 the object snaps onto the waypoint and picks the next one.
+			if (Vector3.Distance(transform.position, targetPos) < 0.05f) {
+                roadMap = moveIndex;
+				start = end;
+				transform.position = targetPos;
+				if(countUp) {
+                    moveIndex++;
+                }
+				else {
+                    moveIndex--;
+                }
+				// Past the last point, connect applies the first offset again from the current
+				// position; otherwise the direction reverses and the path is walked back.
+				if (moveIndex > moveTo.Count) {
+					if (connect) {
+						moveIndex = 0;
+						targetPos = transform.position + moveTo[0].localMove;
+						moveIndex++;
+					} else {
+						countUp =false;
+						moveIndex--;
+					}
+				}
+				else if(moveIndex<0) {
+					countUp = true;
+					moveIndex += 2;
+				}
+				if(moveIndex==0) {
+					targetPos = startPos;
+					end = 0;
+				}
+				else {
+						targetPos = worldMap[moveIndex];
+						end = moveIndex;
+				}
+
+                // The leg between points i and i+1 uses moveTo[i].speed in either direction.
+                if (start != end) {
+                    if (Mathf.Abs(start - end) == 1) {
+                        if(end < start) {
+							speed = moveTo[end].speed * ConstData.totalSppedEasy;
+						}
+						else {
+							speed = moveTo[start].speed * ConstData.totalSppedEasy;
+						}
+						
+					}
+                    else {
+
+						speed = moveTo[end-1].speed * ConstData.totalSppedEasy;
+					}
+                }
+			}
+			else {
+				transform.position += (targetPos - transform.position).normalized * Time.deltaTime * speed* ConstData.totalSppedEasy;
+			}
+
+
+			Debug.DrawLine(transform.position + Vector3.up, targetPos + Vector3.up, Color.green);
+		}
+	}
+
+	private void OnDrawGizmos() {
+		if (moveTo.Count < 1) {
+			return;
+		}
+		// Before Start runs, the gizmo follows the object; afterwards it stays on the stored
+		// start.
+		if (!editstart) {
+			startPos = transform.position;
+		}
+		Debug.DrawLine(startPos + Vector3.up * 0.2f, startPos + moveTo[0].localMove + Vector3.up * 0.2f, Color.yellow);
+		var startPays = startPos;
+		for (int i = 0; i < moveTo.Count-1; i++) {
+			startPays += moveTo[i].localMove;
+			Debug.DrawLine(startPays + Vector3.up * 0.2f, startPays+ moveTo[i+1].localMove + Vector3.up * 0.2f, Color.yellow);
+		}
+	}
+}
