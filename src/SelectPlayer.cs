@@ -225,7 +225,7 @@ public class SelectPlayer : MonoBehaviour
     /// Unlocks the character and adds one use to the counter for the level. Index 0 and unknown
     /// indices change nothing but are still saved.
     /// </summary>
-    public static void AddPlayer(int characterIndex, int characterLevel)
+    public static void AddPlayer(int characterIndex, int characterLevel = 0)
     {
         GameData data = GameMoneyCtr.getData();
         switch (characterIndex)
