@@ -6,6 +6,9 @@ using UnityEngine;
 
 public class Example : MonoBehaviour
 {
+    /// <summary>Every ad shown, by index, for the host and tests to read.</summary>
+    public static readonly System.Collections.Generic.List<int> shown = new System.Collections.Generic.List<int>();
+
     void Start()
     {
         MessageCenter.Instance.AddEventListener(GameLogicEventType.StartPlayAD, PlayAD);
@@ -23,6 +26,7 @@ public class Example : MonoBehaviour
 
     public void ShowAD(int index)
     {
+        shown.Add(index);
         MessageCenter.Instance.gameLogicDataQueue.Enqueue(new sEvent_GameLogicData
         {
             eventType = GameLogicEventType.ADSucessCallBack,

@@ -119,9 +119,11 @@ namespace UnityEngine.PlayerLoop
             catch (TargetInvocationException e)
             {
                 exceptions.Add(e.InnerException);
-                Console.Error.WriteLine($"{c.GetType().Name}.{name}: {e.InnerException}");
+                Console.Error.WriteLine($"{c.GetType().Name}.{name}: {Brief(e.InnerException)}");
             }
         }
+
+        static string Brief(Exception e) => e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim();
 
         /// <summary>A message to every MonoBehaviour on an active object, enabled or not, as physics messages go.</summary>
         internal static void SendToAll(GameObject go, string name, object arg)
@@ -144,7 +146,7 @@ namespace UnityEngine.PlayerLoop
             components.Where(c => type.IsInstanceOfType(c) && !c.destroyed && c.gameObject.activeInHierarchy);
 
         /// <summary>All live components of a kind, active or not, for the stand-ins' own passes.</summary>
-        internal static IEnumerable<T> All<T>() => components.OfType<T>().Where(c => !(c as Object).destroyed);
+        public static IEnumerable<T> All<T>() => components.OfType<T>().Where(c => !(c as Object).destroyed);
 
         // ---------------------------------------------------------------- the frame
 
@@ -226,7 +228,7 @@ namespace UnityEngine.PlayerLoop
             catch (Exception e)
             {
                 exceptions.Add(e);
-                Console.Error.WriteLine($"{c.owner.GetType().Name} coroutine: {e}");
+                Console.Error.WriteLine($"{c.owner.GetType().Name} coroutine: {Brief(e)}");
                 more = false;
             }
             if (!more) { coroutines.Remove(c); return; }
@@ -348,26 +350,26 @@ namespace UnityEngine.PlayerLoop
 
         // ---------------------------------------------------------------- Instantiate
 
-        internal static Object Clone(Object original) =>
-            original is Component c ? CloneTree(c.gameObject, c.transform.parent).components[c.gameObject.components.IndexOf(c)]
-            : CloneTree((GameObject)original, null);
+        /// <summary>A copy at the root of the scene; the host keeps prefabs under an inactive holder.</summary>
+        internal static Object Clone(Object original) => Clone(original, null);
 
-        internal static Object Clone(Object original, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, Vector3 position, Quaternion rotation) =>
+            Clone(original, t => { t.position = position; t.rotation = rotation; });
+
+        static Object Clone(Object original, Action<Transform> place)
         {
-            var copy = Clone(original);
-            var t = (copy as GameObject)?.transform ?? ((Component)copy).transform;
-            t.SetParent(null);
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
+            var source = original as GameObject ?? ((Component)original).gameObject;
+            var copy = CloneTree(source, place);
+            return original is Component c ? copy.components[source.components.IndexOf(c)] : copy;
         }
 
-        static GameObject CloneTree(GameObject source, Transform parent)
+        static GameObject CloneTree(GameObject source, Action<Transform> place)
         {
             var pending = new List<Component>();
             var saved = deferredAwake;
             deferredAwake = pending;
-            var copy = Copy(source, parent);
+            var copy = Copy(source, null);
+            place?.Invoke(copy.transform);
             deferredAwake = saved;
             foreach (var b in pending.OfType<Behaviour>())
                 if (b.gameObject.activeInHierarchy) Wake(b);

@@ -64,7 +64,7 @@ namespace UnityEngine
             if (!File.Exists(file)) return null;
             using var doc = JsonDocument.Parse(File.ReadAllText(file));
             var typeName = doc.RootElement.GetProperty("m_Script").GetString();
-            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(t => t != null);
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetExportedTypes()).First(t => t.Name == typeName);
             asset = (Object)Read(doc.RootElement, type);
             asset.name = Path.GetFileName(path);
             return loaded[path] = asset;
@@ -181,7 +181,11 @@ namespace UnityEngine.SceneManagement
         public static int sceneCountInBuildSettings => buildList.Count;
         public static Scene GetActiveScene() => active;
 
-        public static void LoadScene(int index) => pending = index;
+        public static void LoadScene(int index)
+        {
+            if (index < 0 || index >= buildList.Count) Console.Error.WriteLine($"Scene with build index {index} couldn't be loaded because it is not in the build settings");
+            else pending = index;
+        }
         public static void LoadScene(string name)
         {
             int index = buildList.FindIndex(s => s.name == name);
@@ -197,6 +201,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Unloads the active scene and builds the one at index, as a load does at the end of a frame.</summary>
         public static void LoadNow(int index)
         {
+            pending = null;
             Engine.UnloadScene();
             active = new Scene { buildIndex = index, name = buildList[index].name };
             Engine.Build(buildList[index].build);
