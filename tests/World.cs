@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.PlayerLoop;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine's state is static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the host's scenes afresh for a test, and reaches into them as the host does.</summary>
+static class World
+{
+    public static void Lobby(int seed = 1)
+    {
+        Engine.Reset();
+        Example.shown.Clear();
+        GameMoneyCtr.isInit = false;
+        Random.InitState(seed);
+        Host.Start();
+    }
+
+    /// <summary>Starts at the lobby with the given progress saved, then loads a level.</summary>
+    public static void Level(int index, System.Action<GameData> save = null)
+    {
+        Lobby();
+        var data = GameMoneyCtr.getData();
+        save?.Invoke(data);
+        GameMoneyCtr.setData(data);
+        SceneManager.LoadNow(index);
+        Host.Run(Host.FrameTime);
+    }
+
+    /// <summary>Picks the first level button of the shown character and waits out the fade and countdown.</summary>
+    public static CharacterCtr Play(int character = 0)
+    {
+        var select = Object.FindObjectOfType<SelectPlayer>();
+        select.characterIndex = character;
+        select.UpdateProfile();
+        Tap("SetPlayer0");
+        Wait(4);
+        return Player;
+    }
+
+    public static CharacterCtr Player => Object.FindObjectOfType<CharacterCtr>();
+    public static GameData Data => GameMoneyCtr.getData();
+    public static void Wait(float seconds) => Host.Run(seconds);
+    public static void Tap(string name, float hold = 0) => Host.Tap(Host.Find(name), hold);
+    public static T Get<T>(string name) => Host.Find(name).GetComponent<T>();
+    public static string Text(string name) => Get<UnityEngine.UI.Text>(name).text;
+    public static bool Active(string name) => Host.Find(name).activeInHierarchy;
+    public static void NoErrors() => Assert.Empty(Engine.exceptions.Select(e => e.ToString()));
+}
