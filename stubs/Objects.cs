@@ -96,6 +96,7 @@ namespace UnityEngine
             {
                 // RectTransform takes the place of the plain Transform, keeping its hierarchy.
                 t.CopyFrom(transform);
+                Engine.Forget(transform);
                 components[0] = t;
             }
             else

@@ -60,7 +60,13 @@ namespace UnityEngine.PlayerLoop
         /// <summary>Exceptions the scripts threw: logged and kept, as the engine goes on after one.</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
 
-        internal static void Register(GameObject go) => objects.Add(go);
+        internal static void Register(GameObject go)
+        {
+            objects.Add(go);
+            components.Add(go.transform);
+        }
+
+        internal static void Forget(Component c) => components.Remove(c);
 
         internal static void Added(Component c)
         {
