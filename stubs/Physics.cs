@@ -76,8 +76,18 @@ namespace UnityEngine
         public float skinWidth = 0.08f;
         public bool detectCollisions = true;
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
+        internal Vector3? physicsPosition;
 
-        public void Move(Vector3 motion) => Physics.MoveBlocked(this, motion);
+        /// <summary>
+        /// Moves from where physics last saw the object: as in Unity, a position set on the
+        /// transform since the last sync (before fixed steps and before Update) is overridden.
+        /// </summary>
+        public void Move(Vector3 motion)
+        {
+            if (physicsPosition is Vector3 p) transform.position = p;
+            Physics.MoveBlocked(this, motion);
+            physicsPosition = transform.position;
+        }
     }
 
     public class Rigidbody : Component
@@ -224,6 +234,11 @@ namespace UnityEngine
                 mover.transform.position += step;
             }
             return blocked;
+        }
+
+        internal static void SyncTransforms()
+        {
+            foreach (var cc in Engine.All<CharacterController>()) cc.physicsPosition = cc.transform.position;
         }
 
         internal static void Step(float dt)

@@ -180,6 +180,7 @@ namespace UnityEngine.PlayerLoop
                 {
                     fixedClock -= Time.fixedDeltaTime;
                     Time.inFixedStep = true;
+                    Physics.SyncTransforms();
                     Broadcast("FixedUpdate");
                     Physics.Step(Time.fixedDeltaTime);
                     Time.inFixedStep = false;
@@ -188,6 +189,7 @@ namespace UnityEngine.PlayerLoop
                 if (fixedClock > Time.fixedDeltaTime) fixedClock = 0;
             }
 
+            Physics.SyncTransforms();
             Broadcast("Update");
             foreach (var (owner, method, next, rate) in invokes.ToList())
             {
