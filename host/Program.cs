@@ -80,8 +80,8 @@ public static class Host
     }
 
     /// <summary>
-    /// A Button is clicked; a pointer-down handler gets down, then up after the hold; a 3D object
-    /// gets a touch at its screen point.
+    /// A Button is clicked; a pointer-down handler gets down, then up after the hold (both in the
+    /// EventSystem's turn of a frame); a 3D object gets a touch at its screen point.
     /// </summary>
     public static void Tap(GameObject target, float hold)
     {
@@ -90,15 +90,15 @@ public static class Host
         var down = target.GetComponent<IPointerDownHandler>();
         if (button != null)
         {
-            button.OnPointerClick(data);
-            Run(Math.Max(hold, FrameTime));
+            Engine.pointerEvents.Enqueue(() => button.OnPointerClick(data));
+            Run(Math.Max(hold, FrameTime) + FrameTime);
         }
         else if (down != null)
         {
-            down.OnPointerDown(data);
+            Engine.pointerEvents.Enqueue(() => down.OnPointerDown(data));
             Run(Math.Max(hold, FrameTime));
-            target.GetComponent<IPointerUpHandler>()?.OnPointerUp(data);
-            Run(FrameTime);
+            Engine.pointerEvents.Enqueue(() => target.GetComponent<IPointerUpHandler>()?.OnPointerUp(data));
+            Run(2 * FrameTime);
         }
         else
         {

@@ -296,7 +296,7 @@ public static class Scenes
             skin.SetActive(i == 0);
         }
         var equip = Obj("Equip", player.transform);                                     // 12
-        equip.AddComponent<ExtraEquip>().all = Enumerable.Range(0, 3).Select(i => Obj("Piece" + i, equip.transform).transform).ToArray();
+        equip.AddComponent<ExtraEquip>().all = Enumerable.Range(0, 3).Select(i => Obj("Equip" + i, equip.transform).transform).ToArray();
         var checker = Obj("Checker", player.transform);                                 // 13
         var capsule = checker.AddComponent<CapsuleCollider>();
         capsule.radius = 0.3f;

@@ -54,6 +54,12 @@ namespace UnityEngine.PlayerLoop
         static float fixedClock;
         static bool inEndOfFrame;
 
+        /// <summary>
+        /// Pointer events from the host, delivered in the next frame after the scripts' Update, as
+        /// the EventSystem's own update would deliver them.
+        /// </summary>
+        public static readonly Queue<Action> pointerEvents = new Queue<Action>();
+
         /// <summary>Set by Application.Quit; the host ends its loop.</summary>
         public static bool quitRequested;
 
@@ -191,6 +197,7 @@ namespace UnityEngine.PlayerLoop
 
             Physics.SyncTransforms();
             Broadcast("Update");
+            while (pointerEvents.Count > 0) pointerEvents.Dequeue()();
             foreach (var (owner, method, next, rate) in invokes.ToList())
             {
                 if (Time.time < next || owner.destroyed) continue;
@@ -345,7 +352,7 @@ namespace UnityEngine.PlayerLoop
         public static void Reset()
         {
             foreach (var go in objects.Where(g => g.transform.parent is null).ToList()) DestroyNow(go);
-            coroutines.Clear(); nextEndOfFrame.Clear(); invokes.Clear(); pendingDestroy.Clear(); exceptions.Clear();
+            coroutines.Clear(); nextEndOfFrame.Clear(); pointerEvents.Clear(); invokes.Clear(); pendingDestroy.Clear(); exceptions.Clear();
             Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; Time.time = 0; Time.unscaledTime = 0; fixedClock = 0;
             quitRequested = false;
             PlayerPrefs.DeleteAll();

@@ -1,0 +1,282 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.PlayerLoop;
+using UnityEngine.UI;
+using Xunit;
+
+public class SkillTests
+{
+    static CharacterCtr Start(int character, int level = 0)
+    {
+        World.Level(1, d =>
+        {
+            d.money = 100000;
+            PlayerPrefs.SetInt("LAST USE Player Lev", level);
+        });
+        var player = World.Play(character);
+        if (level > 0)
+        {
+            player.characterLevel = level;
+            World.Get<LevelManager>("LevelManager").SetProfileData(character, level);
+            World.Wait(1 / 60f);
+        }
+        return player;
+    }
+
+    static float HighestDuring(CharacterCtr player, float seconds)
+    {
+        float top = player.transform.position.y;
+        for (float t = 0; t < seconds; t += 1 / 60f)
+        {
+            World.Wait(1 / 60f);
+            top = System.Math.Max(top, player.transform.position.y);
+        }
+        return top;
+    }
+
+    [Fact]
+    public void AGroundedTapJumpsToTheProfileHeight()
+    {
+        var player = Start(2);
+        World.Tap("Skill");
+        Assert.InRange(HighestDuring(player, 1), 2.6f, 3.1f);
+        World.Wait(1);
+        Assert.True(player._isGrounded);
+    }
+
+    [Fact]
+    public void TheSecondJumpComesInTheAirAfterAPause()
+    {
+        var player = Start(1);
+        World.Tap("Skill");
+        World.Wait(0.1f);
+        World.Tap("Skill");
+        Assert.False(player.transform.GetChild(1).GetComponentInChildren<ParticleSystem>().isPlaying);
+        World.Wait(0.2f);
+        float before = player.transform.position.y;
+        World.Tap("Skill");
+        Assert.True(player.transform.GetChild(1).GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.True(HighestDuring(player, 1) > before + 2.5f);
+    }
+
+    [Fact]
+    public void HoldingWhileFallingGlides()
+    {
+        var player = Start(2);
+        World.Tap("Skill");
+        World.Wait(0.9f);
+        Host.Command("hold Skill 0.5", TextWriter.Null);
+        Assert.InRange(player._velocity.y, -3.5f, 0);
+        Assert.True(player.transform.position.y > 1);
+    }
+
+    [Fact]
+    public void TimeSkillsSlowOrFreezeTheWorldWhileHeld()
+    {
+        var player = Start(3);
+        Host.Command("hold Skill 0.5", TextWriter.Null);
+        World.Wait(0.1f);
+        Assert.Equal(1, Time.timeScale);
+        var input = World.Get<UserInput>("UserInput");
+        input.Hold();
+        World.Wait(0.1f);
+        Assert.Equal(0.7f, Time.timeScale, 3);
+        Assert.InRange(input.energyCount, 4.5f, 4.9f);
+        input.DeHold();
+        World.Wait(0.1f);
+        Assert.Equal(1, Time.timeScale);
+
+        player = Start(5);
+        World.Get<UserInput>("UserInput").Hold();
+        World.Wait(0.1f);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(0, Time.fixedDeltaTime);
+        Host.Stick(0, 1, 1);
+        Assert.InRange(player.transform.position.z, 2.5f, 3.2f);
+        player.getHit();
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
+    }
+
+    [Fact]
+    public void TheCameraHolderMovesOnRealTimeAndTheTyrantSpeedsTheWorld()
+    {
+        var player = Start(4);
+        World.Get<UserInput>("UserInput").Hold();
+        Host.Stick(0, 1, 1);
+        Assert.Equal(0.8f, Time.timeScale, 3);
+        Assert.InRange(player.transform.position.z, 2.6f, 3.2f);
+
+        Start(11);
+        Assert.Equal(1.5f, Time.timeScale, 3);
+        Assert.False(World.Get<Image>("Skill").enabled);
+        Start(0);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void TheDashFadesOverItsIntervalAndCoolsDown()
+    {
+        var player = Start(6);
+        World.Tap("Skill");
+        World.Wait(0.05f);
+        Assert.True(World.Get<TrailRenderer>("Trail").emitting);
+        World.Wait(0.6f);
+        Assert.InRange(player.transform.position.z, 1.7f, 2.2f);
+        Assert.False(World.Get<TrailRenderer>("Trail").emitting);
+        World.Tap("Skill");
+        World.Wait(0.6f);
+        Assert.InRange(player.transform.position.z, 1.7f, 2.2f);
+        World.Wait(1);
+        World.Tap("Skill");
+        World.Wait(0.6f);
+        Assert.InRange(player.transform.position.z, 3.5f, 4.4f);
+    }
+
+    [Fact]
+    public void TheSkaterRunsFasterWhileHeld()
+    {
+        var player = Start(8);
+        World.Get<UserInput>("UserInput").Hold();
+        Host.Stick(0, 1, 1);
+        Assert.InRange(player.transform.position.z, 4.1f, 4.8f);
+    }
+
+    [Fact]
+    public void TeleportJumpsAheadOnlyWhileTheWayIsClear()
+    {
+        var player = Start(7);
+        World.Tap("Skill");
+        Assert.True(World.Get<ParticleSystem>("Thread").isPlaying);
+        Assert.Equal(2, World.Get<UserInput>("UserInput").useTimeLimit);
+        World.Wait(0.1f);
+        Assert.InRange(player.transform.position.z, 1.95f, 2.05f);
+
+        var wall = new GameObject("TestWall");
+        wall.transform.position = new Vector3(0, 1, 4);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 2, 1);
+        World.Wait(0.1f);
+        Assert.False(player.ableToTel);
+        Assert.False(World.Get<UserInput>("UserInput").ableToUseSkill);
+        World.Tap("Skill");
+        World.Wait(0.1f);
+        Assert.InRange(player.transform.position.z, 1.95f, 2.05f);
+    }
+
+    [Fact]
+    public void TheStopperHaltsNearTrapsForItsTime()
+    {
+        var player = Start(9, 1);
+        player.transform.position = new Vector3(6, 0, 12);
+        World.Wait(0.1f);
+        World.Tap("Skill");
+        var rotator = World.Get<TrapDamage>("Rotator");
+        Assert.True(rotator.stopDamage);
+        Assert.False(World.Get<TrapRotate>("Rotator").enabled);
+        Assert.False(World.Get<TrapDamage>("Fire").stopDamage);
+        Assert.Equal(0.25f, World.Get<ParticleSystem>("EmpWave").startSize);
+        var angle = Host.Find("Blade").transform.localEulerAngles;
+        World.Wait(0.5f);
+        Assert.Equal(angle, Host.Find("Blade").transform.localEulerAngles);
+
+        player.transform.position = new Vector3(6, 0, 22);
+        World.Wait(0.1f);
+        World.Tap("Skill");
+        Assert.False(rotator.stopDamage);
+        Assert.True(World.Get<TrapDamage>("Fire").stopDamage);
+        World.Wait(1.1f);
+        Assert.False(World.Get<TrapDamage>("Fire").stopDamage);
+        Assert.True(World.Get<TrapFire>("Fire").enabled);
+    }
+
+    [Fact]
+    public void TheHeavyCharacterIgnoresWindAndTheLaunchPad()
+    {
+        foreach (var character in new[] { 0, 10 })
+        {
+            var player = Start(character);
+            player.transform.position = new Vector3(-5, 0, 35);
+            World.Wait(1);
+            if (character == 10) Assert.Equal(-5, player.transform.position.x, 2);
+            else Assert.True(player.transform.position.x < -5.5f);
+        }
+        var heavy = World.Player;
+        heavy.transform.position = new Vector3(8, 0, 40);
+        World.Wait(2);
+        Assert.Equal(40, heavy.transform.position.z, 1);
+    }
+
+    [Fact]
+    public void TheSkillButtonGatesByCooldownUsesAndEnergy()
+    {
+        Start(0);
+        Assert.False(World.Get<Image>("Skill").enabled);
+        var player = Start(7);
+        var skill = World.Get<Skill>("Skill");
+        var input = World.Get<UserInput>("UserInput");
+        Engine.pointerEvents.Enqueue(() => skill.OnPointerDown(null));
+        World.Wait(2 / 60f);
+        Assert.True(player.startPressSkillBtn);
+        World.Wait(1 / 60f);
+        Assert.False(player.startPressSkillBtn);
+        Assert.Equal(2f / 3, World.Get<Image>("Skill").fillAmount, 3);
+        World.Wait(0.15f);
+        Assert.False(player.stayPressSkillBtn);
+        World.Wait(0.1f);
+        Assert.True(player.stayPressSkillBtn);
+        skill.OnPointerUp(null);
+        World.Wait(1 / 60f);
+        Assert.False(player.stayPressSkillBtn);
+
+        input.useTimeLimit = 0;
+        World.Wait(1 / 60f);
+        Assert.False(World.Get<Image>("Skill").enabled);
+        skill.OnPointerDown(null);
+        World.Wait(1 / 60f);
+        Assert.False(player.startPressSkillBtn);
+
+        Start(6);
+        World.Tap("Skill");
+        World.Wait(0.5f);
+        Assert.False(World.Get<Image>("Skill").enabled);
+        World.Wait(1.6f);
+        Assert.True(World.Get<Image>("Skill").enabled);
+        Assert.Equal(1, World.Get<Image>("Skill").fillAmount);
+    }
+
+    [Fact]
+    public void SkinsEquipmentAndDebugKeysFollowTheCharacter()
+    {
+        var player = Start(4, 2);
+        for (int i = 0; i < 12; i++) Assert.Equal(i == 4, player.transform.GetChild(i).gameObject.activeSelf);
+        Assert.Equal(AnimatorUpdateMode.UnscaledTime, player.transform.GetChild(4).GetComponent<Animator>().updateMode);
+        Assert.True(Host.Find("Equip2").activeSelf);
+        Assert.False(Host.Find("Equip0").activeSelf);
+
+        World.Level(1);
+        World.Tap("SetPlayer0");
+        World.Wait(2);
+        float shown = Host.Find("Skin0").GetComponent<SkinnedMeshRenderer>().sharedMaterial.floats["Vector1_C399F504"];
+        Assert.InRange(shown, 0.4f, 0.6f);
+        World.Wait(2.5f);
+        Assert.InRange(Host.Find("Skin0").GetComponent<SkinnedMeshRenderer>().sharedMaterial.floats["Vector1_C399F504"], 0.99f, 1.05f);
+        Host.Stick(0, 1, 0.2f);
+        player = World.Player;
+        Host.Command("key E", TextWriter.Null);
+        Assert.Equal(11, player.characterIndex);
+        Assert.True(player.transform.GetChild(11).gameObject.activeSelf);
+        Assert.Equal(1.5f, player.scaleTime);
+        Host.Command("key Q", TextWriter.Null);
+        Assert.Equal(0, player.characterIndex);
+        Host.Command("key R", TextWriter.Null);
+        Host.Command("key R", TextWriter.Null);
+        Host.Command("key R", TextWriter.Null);
+        Assert.Equal(0, player.characterLevel);
+        Host.Command("key Q", TextWriter.Null);
+        Host.Command("key Q", TextWriter.Null);
+        Assert.Equal(2, player.characterIndex);
+        World.Wait(1 / 60f);
+        Assert.Equal(World.Get<VEFHandler>("VEFHandler").dieCol[2], World.Get<Light>("ColorLight").color);
+        Assert.False(World.Get<Animator>("MoveAni").GetBool("move"));
+    }
+}
