@@ -543,6 +543,7 @@ public static class Scenes
         trapFire.interval = 2;
 
         var cannon = Trap("Cannon", 8, 30);
+        cannon.transform.position = V(8, 1, 30);
         cannon.damage = 1;
         var barrel = Obj("Barrel", cannon.transform, 0, 1, 0);
         var shot = Obj("Shot", prefabs);
@@ -556,14 +557,14 @@ public static class Scenes
         trapCannon.power = 10;
         trapCannon.vef = Obj("Smoke", cannon.transform).AddComponent<ParticleSystem>();
         trapCannon.interval = 2;
-        Box(cannon.gameObject, V(12, 4, 12), true, V(0, 2, 0));
+        Box(cannon.gameObject, V(12, 4, 12), true);
         cannon.gameObject.AddComponent<TrapAutoAim>();
 
         var wind = Trap("Wind", -8, 35).gameObject;
         Box(wind, V(12, 3, 4), true, V(0, 1.5f, 0));
         var trapWind = wind.AddComponent<TrapWind>();
         trapWind.Power = 10;
-        trapWind.maxDistance = 6;
+        trapWind.maxDistance = 5;
         trapWind.windMulti = Curve(0, 1);
 
         var pad = Trap("LaunchPad", 8, 40).gameObject;
@@ -583,7 +584,7 @@ public static class Scenes
         Box(car, V(1.5f, 1, 1), false, V(0, 0.5f, 0));
         Body(car, true);
         car.AddComponent<TrapCarRush>();
-        Box(Obj("Wall", null, -13, 0, 50), V(1, 2, 3), false, V(0, 1, 0));
+        Box(Obj("Wall", null, -12.6f, 0, 50), V(1, 2, 3), false, V(0, 1, 0));
     }
 
     static void Enemy(string name, AIType type, Vector3 position, bool boomberAI)
