@@ -1,5 +1,5 @@
 // Stand-in for Unity's navigation (UnityEngine.AI and the NavMeshSurface component), plain: an
-// enabled agent moves its object straight toward its destination at its speed.
+// enabled agent with a destination moves its object straight toward it at its speed.
 using UnityEngine;
 
 namespace UnityEngine.AI
@@ -12,13 +12,16 @@ namespace UnityEngine.AI
         public Vector3 destination;
         public bool isOnNavMesh => true;
 
-        Vector3 Remaining { get { var d = destination - transform.position; d.y = 0; return d; } }
+        Vector3 Remaining { get { var d = destination - transform.position; d.y = 0; return hasPath ? d : Vector3.zero; } }
         public float remainingDistance => Remaining.magnitude;
 
-        public bool SetDestination(Vector3 target) { destination = target; return true; }
+        bool hasPath;
+
+        public bool SetDestination(Vector3 target) { destination = target; hasPath = true; return true; }
 
         void Update()
         {
+            if (!hasPath) return;
             var left = Remaining;
             if (left.magnitude <= stoppingDistance) return;
             float step = speed * Time.deltaTime;

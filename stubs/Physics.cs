@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics (UnityEngine.PhysicsModule), plain: every collider is a world
-// axis-aligned box. Rays and sphere checks test them; each fixed step moves rigidbodies by gravity
+// axis-aligned box (around the turned shape). Rays and sphere checks test them; each fixed step moves rigidbodies by gravity
 // and velocity, then sends contacts and trigger overlaps to both sides.
 using System;
 using System.Collections.Generic;
@@ -47,7 +47,14 @@ namespace UnityEngine
         internal (Vector3 min, Vector3 max) Bounds(Vector3 offset = default)
         {
             Vector3 s = transform.lossyScale, size = LocalSize;
-            var half = new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f;
+            var local = new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f;
+            // The world box around the turned box.
+            Quaternion r = transform.rotation;
+            Vector3 ax = r * Vector3.right, ay = r * Vector3.up, az = r * Vector3.forward;
+            var half = new Vector3(
+                Mathf.Abs(ax.x) * local.x + Mathf.Abs(ay.x) * local.y + Mathf.Abs(az.x) * local.z,
+                Mathf.Abs(ax.y) * local.x + Mathf.Abs(ay.y) * local.y + Mathf.Abs(az.y) * local.z,
+                Mathf.Abs(ax.z) * local.x + Mathf.Abs(ay.z) * local.y + Mathf.Abs(az.z) * local.z);
             var c = transform.TransformPoint(center) + offset;
             return (c - half, c + half);
         }
@@ -134,7 +141,7 @@ namespace UnityEngine
             Engine.All<Collider>().Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0).ToList();
 
         static bool Contains((Vector3 min, Vector3 max) b, Vector3 p) =>
-            p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
+            p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y && p.z >= b.min.z && p.z <= b.max.z;
 
         static bool Overlap((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b, float margin) =>
             a.min.x < b.max.x + margin && b.min.x < a.max.x + margin &&
@@ -210,7 +217,10 @@ namespace UnityEngine
 
         static bool Solid(Collider c) => c.Live && !c.isTrigger && !(c is CharacterController cc && !cc.detectCollisions);
 
-        /// <summary>Moves an object's own collider axis by axis, stopping where another solid collider begins.</summary>
+        /// <summary>
+        /// Moves an object's own collider axis by axis, stopping where another solid collider begins.
+        /// Returns the axes on which the static world blocked it.
+        /// </summary>
         internal static Vector3 MoveBlocked(Collider mover, Vector3 motion)
         {
             var blocked = Vector3.zero;
@@ -229,7 +239,8 @@ namespace UnityEngine
                     // Stop at the face of the obstacle.
                     float limit = step[axis] > 0 ? ob.min[axis] - start.max[axis] : ob.max[axis] - start.min[axis];
                     if (Math.Abs(limit) < Math.Abs(step[axis])) step[axis] = limit;
-                    blocked[axis] = 1;
+                    // The static world stops a body's velocity; another body only stops its motion.
+                    if (o.Body == null) blocked[axis] = 1;
                 }
                 mover.transform.position += step;
             }
@@ -248,6 +259,13 @@ namespace UnityEngine
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 var own = rb.GetComponent<Collider>();
                 if (own == null || !Solid(own)) { rb.transform.position += rb.velocity * dt; continue; }
+                // A body sunk into the static world from above is lifted onto it.
+                foreach (var o in Engine.All<Collider>().Where(o => o != own && Solid(o) && o.Body == null && !Ignored(own, o)).ToList())
+                {
+                    var (min, max) = own.Bounds();
+                    var ob = o.Bounds();
+                    if (Overlap((min, max), ob, -1e-4f) && (min.y + max.y) * 0.5f > ob.max.y) rb.transform.position += new Vector3(0, ob.max.y - min.y, 0);
+                }
                 var blocked = MoveBlocked(own, rb.velocity * dt);
                 for (int i = 0; i < 3; i++) if (blocked[i] > 0) { var v = rb.velocity; v[i] = 0; rb.velocity = v; }
             }
