@@ -382,6 +382,7 @@ public static class Scenes
         foreach (var n in new[] { "Money", "Time", "FastTime", "Extra" }) Label(n, endPanel.transform);
         Btn("WinOK", endUI.transform, "", lm.endShow);
         Btn("WinNext", endUI.transform, "", settings.NextLevel).gameObject.AddComponent<NextLevelShowLimit>();
+        Btn("WinLobby", endUI.transform, "").gameObject.AddComponent<ToLobby>();
         lm.endUI = endUI.transform;
 
         // Effects
