@@ -18,7 +18,6 @@ namespace UnityEngine
         public static readonly Logger unityLogger = new Logger();
         public static void Log(object message) { if (unityLogger.logEnabled) Console.Error.WriteLine(message); }
         public static void Log(object message, Object context) => Log(message);
-        public static void LogError(object message) { if (unityLogger.logEnabled) Console.Error.WriteLine("Error: " + message); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
