@@ -6,27 +6,15 @@ using Xunit;
 
 public class EnemyTests
 {
-    static CharacterCtr Run(int character = 0, int level = 1)
-    {
-        World.Level(level);
-        return World.Play(character);
-    }
-
-    static void Place(Component c, float x, float z)
-    {
-        c.transform.position = new Vector3(x, 0, z);
-        World.Wait(1 / 60f);
-    }
-
     static BaseAI Enemy(string name) => World.Get<BaseAI>(name);
     static Animator Model(string name) => Host.Find(name).GetComponentInChildren<Animator>();
 
     [Fact]
     public void AnEnemyNoticesChasesAndGivesUpAtItsLeash()
     {
-        var player = Run();
+        var player = World.Run();
         var firer = Enemy("Firer");
-        Place(player, -3, 58);
+        World.Place(player, -3, 58);
         World.Wait(0.1f);
         Assert.True(firer.isInitTarget);
         Assert.Same(player, firer.target);
@@ -34,7 +22,7 @@ public class EnemyTests
         World.Wait(0.5f);
         Assert.True(firer.transform.position.x > -6);
 
-        Place(player, 8, 58);
+        World.Place(player, 8, 58);
         World.Wait(8);
         Assert.False(firer.followTarget);
         Assert.Single(Model("Firer").fired, "Win");
@@ -44,9 +32,9 @@ public class EnemyTests
     [Fact]
     public void EveryEnemyLaughsWhenThePlayerDies()
     {
-        var player = Run();
+        var player = World.Run();
         var firer = Enemy("Firer");
-        Place(player, -3, 58);
+        World.Place(player, -3, 58);
         World.Wait(0.2f);
         player.getHit();
         World.Wait(0.5f);
@@ -62,7 +50,7 @@ public class EnemyTests
     [Fact]
     public void ATippedEnemyJumpsWithASpinAfterTwoAndAHalfSeconds()
     {
-        Run();
+        World.Run();
         var puncher = Enemy("Puncher");
         puncher.transform.rotation = Quaternion.Euler(0, 0, 90);
         World.Wait(2.3f);
@@ -75,13 +63,13 @@ public class EnemyTests
     [Fact]
     public void ABoomerArmsExplodesAndSetsOffWhatIsNear()
     {
-        var player = Run();
+        var player = World.Run();
         var boomer = Enemy("Boomer");
         var puncher = Enemy("Puncher");
         var boomber = Enemy("BoomberAI");
-        Place(puncher, 7.5f, 55);
-        Place(boomber, 4.5f, 55);
-        Place(player, 6, 56.2f);
+        World.Place(puncher, 7.5f, 55);
+        World.Place(boomber, 4.5f, 55);
+        World.Place(player, 6, 56.2f);
         World.Wait(0.1f);
         Assert.True(boomer.Equipment.GetChild(0).gameObject.activeSelf);
         Assert.False(boomer.dead);
@@ -99,10 +87,10 @@ public class EnemyTests
     [Fact]
     public void AFirerBurstsEachSecondAndItsFireKillsOthersButNotItself()
     {
-        var player = Run();
+        var player = World.Run();
         var firer = Enemy("Firer");
         var fire = firer.GetComponentInChildren<ParticleSystem>();
-        Place(player, -3, 58);
+        World.Place(player, -3, 58);
         World.Wait(0.5f);
         Assert.False(fire.isPlaying);
         World.Wait(0.6f);
@@ -125,9 +113,9 @@ public class EnemyTests
     {
         foreach (var character in new[] { 0, 10 })
         {
-            var player = Run(character);
+            var player = World.Run(character);
             var puncher = Enemy("Puncher");
-            Place(player, 6, 60.3f);
+            World.Place(player, 6, 60.3f);
             World.Wait(0.3f);
             Assert.True(puncher.attacking);
             Assert.False(World.Get<NavMeshAgent>("Puncher").enabled);
@@ -144,7 +132,7 @@ public class EnemyTests
     [Fact]
     public void ADeadEnemyFallsApartOnceAndIsRemoved()
     {
-        Run();
+        World.Run();
         var firer = Enemy("Firer");
         int deaths = 0;
         CallbackGameLogicHandle count = _ => deaths++;
@@ -174,7 +162,7 @@ public class EnemyTests
     [Fact]
     public void BombsFallFromTheSpawnerAndBlowUpNearThePlayer()
     {
-        var player = Run();
+        var player = World.Run();
         var spawner = World.Get<BoombSpawner>("BoombSpawner");
         for (int frame = 0; frame < 600 && !spawner.Fighters.Any(f => f.enable); frame++) World.Wait(1 / 60f);
         var bomb = spawner.Fighters.First(f => f.enable);
@@ -189,8 +177,8 @@ public class EnemyTests
         Assert.Equal(new Vector3(0, 25, 0), World.Get<LineRenderer>("Warning").positions[0]);
 
         var firer = Enemy("Firer");
-        Place(firer, at.x + 1, at.z);
-        Place(player, at.x, at.z - 1.2f);
+        World.Place(firer, at.x + 1, at.z);
+        World.Place(player, at.x, at.z - 1.2f);
         World.Wait(1.5f);
         Assert.True(bomb.rigi.isKinematic);
         Assert.False(bomb.transform.GetComponent<MeshRenderer>().enabled);
@@ -203,7 +191,7 @@ public class EnemyTests
     [Fact]
     public void DronesFadeInFlyStayAndFadeOutWithAKillingBeam()
     {
-        var player = Run();
+        var player = World.Run();
         var manager = World.Get<DroneManager>("DroneManager");
         for (int frame = 0; frame < 600 && !manager.Fighters.Any(f => f.enable); frame++) World.Wait(1 / 60f);
         var drone = manager.Fighters.First(f => f.enable);
@@ -215,7 +203,7 @@ public class EnemyTests
         World.Wait(0.5f);
         Assert.Equal(at.x + 1.5f, drone.transform.position.x, 1);
 
-        Place(player, drone.transform.position.x + 0.2f, drone.transform.position.z);
+        World.Place(player, drone.transform.position.x + 0.2f, drone.transform.position.z);
         World.Wait(0.05f);
         Assert.True(player.die);
         World.Wait(2.2f);

@@ -4,22 +4,10 @@ using Xunit;
 
 public class TrapTests
 {
-    static CharacterCtr Run(int character = 0)
-    {
-        World.Level(1);
-        return World.Play(character);
-    }
-
-    static void Place(CharacterCtr player, float x, float z)
-    {
-        player.transform.position = new Vector3(x, 0, z);
-        World.Wait(1 / 60f);
-    }
-
     [Fact]
     public void MoversWalkTheirWaypointsBackAndForth()
     {
-        Run();
+        World.Run();
         var mover = Host.Find("Mover").transform;
         float z = mover.position.z;
         World.Wait(2);
@@ -45,7 +33,7 @@ public class TrapTests
     [Fact]
     public void RotatorsAndAnimatedTrapsRunWithTheirAudio()
     {
-        Run();
+        World.Run();
         var blade = Host.Find("Blade").transform;
         float before = blade.localEulerAngles.y;
         World.Wait(1);
@@ -89,9 +77,9 @@ public class TrapTests
     [Fact]
     public void HitBoxesKillWhatEntersUnlessStoppedOrCentred()
     {
-        var player = Run();
+        var player = World.Run();
         World.Get<TrapDamage>("Spikes").stopDamage = true;
-        Place(player, -6, 45);
+        World.Place(player, -6, 45);
         World.Wait(0.1f);
         Assert.False(player.die);
 
@@ -99,7 +87,7 @@ public class TrapTests
         Host.Find("Spikes").GetComponentInChildren<TrapHitBox>().centerIgnoreDamage = true;
         World.Wait(0.1f);
         Assert.False(player.die);
-        Place(player, -6.9f, 45.9f);
+        World.Place(player, -6.9f, 45.9f);
         World.Wait(0.1f);
         Assert.True(player.die);
 
@@ -113,7 +101,7 @@ public class TrapTests
     [Fact]
     public void ATriggerHitBoxTurnsSolidWhileTimeIsFrozen()
     {
-        Run();
+        World.Run();
         var box = Host.Find("Spikes").GetComponentInChildren<BoxCollider>();
         Assert.True(box.isTrigger);
         World.Tap("Pause");
@@ -126,7 +114,7 @@ public class TrapTests
     [Fact]
     public void FireBurstsOnItsIntervalAndItsHitBoxGrows()
     {
-        Run();
+        World.Run();
         var hitBox = Host.Find("Fire").GetComponentsInChildren<TrapHitBox>();
         Assert.Empty(hitBox);
         for (int frame = 0; frame < 240 && !World.Get<ParticleSystem>("Flame").isPlaying; frame++) World.Wait(1 / 60f);
@@ -143,8 +131,8 @@ public class TrapTests
     [Fact]
     public void TheCannonAimsAndShootsThePlayerInRange()
     {
-        var player = Run();
-        Place(player, 8, 34);
+        var player = World.Run();
+        World.Place(player, 8, 34);
         var barrel = Host.Find("Barrel").transform;
         var aim = barrel.rotation;
         World.Wait(1);
@@ -159,18 +147,18 @@ public class TrapTests
     [Fact]
     public void TheCannonHoldsFireBehindGroundAndOutOfRange()
     {
-        var player = Run();
+        var player = World.Run();
         var ridge = new GameObject("Ridge") { tag = "Ground" };
         ridge.transform.position = new Vector3(8, 0, 32);
         ridge.AddComponent<BoxCollider>().size = new Vector3(3, 3, 0.5f);
-        Place(player, 8, 34);
+        World.Place(player, 8, 34);
         World.Wait(3.5f);
         Assert.False(player.die);
         Assert.Empty(Object.FindObjectsOfType<TrapShot>());
 
         Object.Destroy(ridge);
         World.Wait(2);
-        Place(player, 0, 20);
+        World.Place(player, 0, 20);
         World.Wait(0.2f);
         Assert.InRange(World.Get<TrapCannon>("Cannon").timer, 0, 0.05f);
     }
@@ -178,7 +166,7 @@ public class TrapTests
     [Fact]
     public void AShotHittingSomethingElseIsRemovedAndShotsExpire()
     {
-        Run();
+        World.Run();
         var cannon = World.Get<TrapCannon>("Cannon");
         var shot = Object.Instantiate(cannon.prefabCannon, new Vector3(0, 3, 20), Quaternion.identity);
         var wallShot = Object.Instantiate(cannon.prefabCannon, new Vector3(-12.6f, 1, 48), Quaternion.identity);
@@ -193,19 +181,19 @@ public class TrapTests
     [Fact]
     public void WindPushesWithinRangeAlongAClearLine()
     {
-        var player = Run();
-        Place(player, -5, 35);
+        var player = World.Run();
+        World.Place(player, -5, 35);
         World.Wait(0.5f);
         Assert.InRange(player.transform.position.x, -6.5f, -5.3f);
 
-        Place(player, -2.3f, 35);
+        World.Place(player, -2.3f, 35);
         World.Wait(0.5f);
         Assert.Equal(-2.3f, player.transform.position.x, 2);
 
         var screen = new GameObject("Screen");
         screen.transform.position = new Vector3(-6.5f, 0, 35);
         screen.AddComponent<BoxCollider>().size = new Vector3(0.2f, 3, 3);
-        Place(player, -5, 35);
+        World.Place(player, -5, 35);
         World.Wait(0.5f);
         Assert.Equal(-5, player.transform.position.x, 2);
     }
@@ -213,8 +201,8 @@ public class TrapTests
     [Fact]
     public void TheLaunchPadChargesThenLaunches()
     {
-        var player = Run();
-        Place(player, 8, 40);
+        var player = World.Run();
+        World.Place(player, 8, 40);
         World.Wait(0.5f);
         float charge = Host.Find("PadMesh").GetComponent<MeshRenderer>().materials[1].floats["Vector1_E367713E"];
         Assert.InRange(charge, 0.4f, 0.6f);
@@ -226,14 +214,14 @@ public class TrapTests
     [Fact]
     public void ACarKillsOnlyAPinnedPlayer()
     {
-        var player = Run();
-        Place(player, -11.6f, 50);
+        var player = World.Run();
+        World.Place(player, -11.6f, 50);
         World.Wait(3);
         Assert.True(player.die);
 
-        player = Run();
+        player = World.Run();
         Object.Destroy(Host.Find("Wall"));
-        Place(player, -11.6f, 50);
+        World.Place(player, -11.6f, 50);
         World.Wait(3);
         Assert.False(player.die);
     }

@@ -41,6 +41,19 @@ static class World
         return Player;
     }
 
+    /// <summary>Level 1 running with the character.</summary>
+    public static CharacterCtr Run(int character = 0)
+    {
+        Level(1);
+        return Play(character);
+    }
+
+    public static void Place(Component c, float x, float z)
+    {
+        c.transform.position = new Vector3(x, 0, z);
+        Wait(1 / 60f);
+    }
+
     public static CharacterCtr Player => Object.FindObjectOfType<CharacterCtr>();
     public static GameData Data => GameMoneyCtr.getData();
     public static void Wait(float seconds) => Host.Run(seconds);
