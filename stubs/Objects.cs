@@ -158,7 +158,7 @@ namespace UnityEngine
         public void InvokeRepeating(string method, float delay, float rate) => Engine.InvokeRepeating(this, method, delay, rate);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
@@ -182,7 +182,6 @@ namespace UnityEngine
         public Transform root => parentValue is null ? this : parentValue.root;
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
 
