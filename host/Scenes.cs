@@ -194,6 +194,15 @@ public static class Scenes
             timer.warn = Label("Warn", timer.transform);
             Obj("Burst", go.transform).AddComponent<ParticleSystem>();
             device.events["OpenBox"] = (0.5f, u.ShowOpenGift);
+            // The controller's states: each shows its own buttons and hides the others'.
+            var parts = new[] { u.startChooseBtn.gameObject, u.upDevice01.transform.parent.gameObject, u.upDevice02.transform.parent.gameObject,
+                u.upDevice03.transform.parent.gameObject, timer.gameObject, u.cancelDecode.gameObject, u.openBox.gameObject };
+            void State(params int[] shown) { for (int p = 0; p < parts.Length; p++) parts[p].SetActive(shown.Contains(p)); }
+            State(0);
+            device.events["UIToStart"] = (0, () => State(0));
+            device.events["UIToType"] = (0, () => State(1, 2, 3));
+            device.events["UIToCancel"] = device.events["UIStartCancle"] = (0, () => State(4, 5));
+            device.events["UIToFinish"] = (0, () => State(6));
         }
 
         var levels = Ui("LevelPlageChoose", canvas);
@@ -220,9 +229,14 @@ public static class Scenes
         Label("WaitText", wait.transform);
         wait.SetActive(false);
         var ad = Obj("AD").AddComponent<Example>();
+        var unlocked = Obj("UnlockedPlayers");
+        for (int i = 0; i < 12; i++) Obj("Player" + i, unlocked.transform);
+        var locked = Obj("LockedPlayers");
+        Obj("Player0", locked.transform);
+        // The locked list's children 1 to 11 are the models that a touch unlocks.
         for (int n = 1; n <= 11; n++)
         {
-            var model = Obj("Model" + n, null, (n - 6) * 1.2f, 1, 0);
+            var model = Obj("Model" + n, locked.transform, (n - 6) * 1.2f, 1, 0);
             model.layer = ModelLayer;
             Box(model, V(1, 1, 1));
             var click = model.AddComponent<ClickUnlockCharacter>();
@@ -231,13 +245,9 @@ public static class Scenes
             click.example = ad;
             click.mask = 1 << ModelLayer;
         }
+        unlocked.AddComponent<UnlockedPlayerShow>();
+        locked.AddComponent<UnlockedPlayerShow>().invert = true;
 
-        foreach (var invert in new[] { false, true })
-        {
-            var show = Obj(invert ? "LockedPlayers" : "UnlockedPlayers");
-            for (int i = 0; i < 12; i++) Obj("Player" + i, show.transform);
-            show.AddComponent<UnlockedPlayerShow>().invert = invert;
-        }
 
         var daily = Obj("EveryDayProcessAdd");
         var dailyAdd = daily.AddComponent<EveryDayProcessAdd>();
@@ -254,7 +264,6 @@ public static class Scenes
         center.upper = Enumerable.Range(0, 3).Select(i => Rect("Upper" + i, center.transform)).ToArray();
         center.downner = Enumerable.Range(0, 3).Select(i => Rect("Down" + i, center.transform)).ToArray();
         Obj("FPSDisplay").AddComponent<FPSDisplay>();
-        Obj("UmengAndroidLifeCycleCallBack").AddComponent<UmengAndroidLifeCycleCallBack>();
     }
 
     // ------------------------------------------------------------------ levels
@@ -377,12 +386,15 @@ public static class Scenes
         slider.onValueChanged.AddListener(fov.fovChange);
 
         var endUI = Ui("EndUI", canvas);
-        endUI.AddComponent<Animator>();
+        var endShow = endUI.AddComponent<Animator>();
         var endPanel = Ui("EndPanel", endUI.transform);
         foreach (var n in new[] { "Money", "Time", "FastTime", "Extra" }) Label(n, endPanel.transform);
-        Btn("WinOK", endUI.transform, "", lm.endShow);
-        Btn("WinNext", endUI.transform, "", settings.NextLevel).gameObject.AddComponent<NextLevelShowLimit>();
-        Btn("WinLobby", endUI.transform, "").gameObject.AddComponent<ToLobby>();
+        var winButtons = Ui("WinButtons", endUI.transform);
+        winButtons.SetActive(false);
+        endShow.events["Show"] = (0, () => winButtons.SetActive(endShow.GetBool("Show")));
+        Btn("WinOK", winButtons.transform, "", lm.endShow);
+        Btn("WinNext", winButtons.transform, "", settings.NextLevel).gameObject.AddComponent<NextLevelShowLimit>();
+        Btn("WinLobby", winButtons.transform, "").gameObject.AddComponent<ToLobby>();
         lm.endUI = endUI.transform;
 
         // Effects
@@ -477,10 +489,12 @@ public static class Scenes
 
         if (bonus)
         {
+            var ad = Obj("AD").AddComponent<Example>();
             var reward = Obj("SpecialReward").AddComponent<SpecialReward>();
             reward.total = Label("RewardTotal", canvas);
             reward.interval = 0.02f;
             reward.endShow = new[] { Ui("RewardEnd", canvas).transform, Ui("RewardEnd2", canvas).transform };
+            Btn("RewardAD", reward.endShow[0], "", () => ad.ShowAD(0));
             foreach (var t in reward.endShow) t.gameObject.SetActive(false);
         }
     }
@@ -609,17 +623,16 @@ public static class Scenes
             Box(piece, V(0.8f, 0.8f, 0.8f)).enabled = false;
             Body(piece, true);
         }
-        if (type != AIType.puncher)
-        {
-            var fx = Obj("Fx", go.transform, 0, 1, 0);
-            fx.AddComponent<ParticleSystem>();
-            if (type == AIType.firer) fx.AddComponent<ParticleFireDamage>();
-        }
+        if (type == AIType.boomers) Obj("Fx", go.transform, 0, 1, 0).AddComponent<ParticleSystem>();
         if (type == AIType.firer)
         {
             var aim = Obj("Aim", go.transform, 0, 1, 0);
             Box(aim, V(0.2f, 0.2f, 0.2f), true);
             aim.AddComponent<AutoAim>();
+            var fx = Obj("Fx", aim.transform);
+            var main = fx.AddComponent<ParticleSystem>().main;
+            main.startLifetime = 1;
+            fx.AddComponent<ParticleFireDamage>();
         }
         if (type == AIType.puncher)
         {

@@ -8,7 +8,7 @@ public class TrapAnimation : MonoBehaviour {
 	private float lastFrameSpeed;
 
 	void Start() {
-		startSpeed = speed * ConstData.totalSppedEasy;
+		startSpeed = speed;
 		ani = GetComponent<Animation>();
 		ani.wrapMode = WrapMode.PingPong;
 		// A positive delay keeps the animation stopped until Update counts it down to zero and
@@ -50,6 +50,6 @@ public class TrapAnimation : MonoBehaviour {
 	}
 
 	public void RecoverStart() {
-		speed = startSpeed * ConstData.totalSppedEasy;
+		speed = startSpeed;
 	}
 }

@@ -37,7 +37,6 @@ namespace UnityEngine.AI
 
     public class NavMeshSurface : Behaviour
     {
-        public bool built;
-        public void BuildNavMesh() => built = true;
+        public void BuildNavMesh() { }
     }
 }

@@ -105,7 +105,6 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
 
         public void AddExplosionForce(float force, Vector3 position, float radius)
@@ -270,6 +269,7 @@ namespace UnityEngine
                 for (int i = 0; i < 3; i++) if (blocked[i] > 0) { var v = rb.velocity; v[i] = 0; rb.velocity = v; }
             }
             Contacts();
+            ParticleSystem.Step(dt);
         }
 
         static void Contacts()

@@ -1,7 +1,8 @@
 // Stand-in for Unity's rendering, animation and audio modules (UnityEngine.CoreModule,
 // AnimationModule, ParticleSystemModule, AudioModule, UnityEngine.Rendering, the Universal render
 // pipeline asset and UnityEngine.Playables). Nothing is drawn or heard: each part keeps the state
-// the game sets, where the host and tests can read it.
+// the game sets, where the host and tests can read it. A playing particle system also sends
+// OnParticleCollision for what its particles reach.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -101,27 +102,36 @@ namespace UnityEngine
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     /// <summary>
-    /// Keeps bools and triggers. The host hooks a trigger to a method that runs after a delay in
-    /// unscaled time, standing in for the controller's animation events.
+    /// Keeps bools and the triggers fired. The host hooks a trigger or bool to a method that runs
+    /// after a delay in unscaled time, standing in for the controller's states and animation events;
+    /// ResetTrigger drops a hook still waiting.
     /// </summary>
     public class Animator : Behaviour
     {
         public AnimatorUpdateMode updateMode;
-        public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public readonly HashSet<string> triggers = new HashSet<string>();
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public readonly List<string> fired = new List<string>();
         public readonly Dictionary<string, (float delay, Action action)> events = new Dictionary<string, (float, Action)>();
-        readonly List<(float at, Action action)> due = new List<(float, Action)>();
+        readonly List<(string name, float at, Action action)> due = new List<(string, float, Action)>();
 
-        public void SetBool(string name, bool value) => bools[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+            Hook(name);
+        }
+
         public bool GetBool(string name) => bools.TryGetValue(name, out var b) && b;
-        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void ResetTrigger(string name) => due.RemoveAll(d => d.name == name);
 
         public void SetTrigger(string name)
         {
-            triggers.Add(name);
             fired.Add(name);
-            if (events.TryGetValue(name, out var e)) due.Add((Time.unscaledTime + e.delay, e.action));
+            Hook(name);
+        }
+
+        void Hook(string name)
+        {
+            if (events.TryGetValue(name, out var e)) due.Add((name, Time.unscaledTime + e.delay, e.action));
         }
 
         void Update()
@@ -153,12 +163,41 @@ namespace UnityEngine
     {
         public bool isPlaying;
         public float startSize = 1;
-        internal MinMaxCurve startSpeedValue = 5;
+        internal MinMaxCurve startSpeedValue = 5, startLifetimeValue = 5;
         internal Vector3 shapePosition, shapeScale = Vector3.one;
         public readonly Dictionary<int, Burst> bursts = new Dictionary<int, Burst>();
+        float playedFor;
+        readonly HashSet<Collider> reached = new HashSet<Collider>();
 
-        public void Play() { foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
+        public void Play()
+        {
+            foreach (var p in GetComponentsInChildren<ParticleSystem>().Where(p => !p.isPlaying))
+            {
+                p.isPlaying = true;
+                p.playedFor = 0;
+                p.reached.Clear();
+            }
+        }
+
         public void Stop() { foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = false; }
+
+        /// <summary>
+        /// Each fixed step of a playing system: its particles fly along its forward at the start
+        /// speed for their lifetime; the first solid collider they reach gets OnParticleCollision
+        /// sent to the system's object, once a play.
+        /// </summary>
+        internal static void Step(float dt)
+        {
+            foreach (var p in PlayerLoop.Engine.All<ParticleSystem>().Where(p => p.isPlaying).ToList())
+            {
+                p.playedFor += dt;
+                float reach = p.startSpeedValue.constantMax * Math.Min(p.playedFor, p.startLifetimeValue.constantMax);
+                var hit = Physics.RaycastAll(p.transform.position, p.transform.forward, reach)
+                    .Where(h => !h.collider.isTrigger).OrderBy(h => h.distance).FirstOrDefault();
+                if (hit.collider != null && p.reached.Add(hit.collider))
+                    p.gameObject.SendMessage("OnParticleCollision", hit.collider.gameObject);
+            }
+        }
 
         public MainModule main => new MainModule { system = this };
         public ShapeModule shape => new ShapeModule { system = this };
@@ -186,6 +225,7 @@ namespace UnityEngine
         {
             internal ParticleSystem system;
             public MinMaxCurve startSpeed { get => system.startSpeedValue; set => system.startSpeedValue = value; }
+            public MinMaxCurve startLifetime { get => system.startLifetimeValue; set => system.startLifetimeValue = value; }
         }
 
         public struct ShapeModule

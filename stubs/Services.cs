@@ -35,7 +35,7 @@ namespace UnityEngine
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
     }
 
-    /// <summary>In memory; the host may keep them in a file.</summary>
+    /// <summary>In memory; the host loads them from a file at its start and writes them when it ends.</summary>
     public static class PlayerPrefs
     {
         public static readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -98,7 +98,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
     }
 
-    public enum KeyCode { None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Space, Escape, Insert, Home }
+    public enum KeyCode { E, P, Q, R, Insert, Home }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -115,7 +115,7 @@ namespace UnityEngine
     {
         public static Touch[] touches = new Touch[0];
         public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        /// <summary>Fingers that the host marks as over UI.</summary>
+        /// <summary>Fingers over UI. The host's touches never are (it taps UI by pointer events); a test may add one.</summary>
         public static readonly HashSet<int> overUI = new HashSet<int>();
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
@@ -140,7 +140,7 @@ namespace UnityEngine
         public GUIStyleState normal = new GUIStyleState();
     }
 
-    /// <summary>Immediate-mode GUI as the host sees it: a pending click, and the labels drawn this frame.</summary>
+    /// <summary>Immediate-mode GUI: a click for the next frame (no scene draws a GUI button, so only a test sets one), and the labels drawn this frame.</summary>
     public static class GUI
     {
         public static Vector2? pendingClick;

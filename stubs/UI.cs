@@ -29,7 +29,7 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : Behaviour
     {
-        /// <summary>True only for touches that the host marks as over UI.</summary>
+        /// <summary>True only for fingers listed in Input.overUI.</summary>
         public bool IsPointerOverGameObject(int pointerId) => Input.overUI.Contains(pointerId);
     }
 
