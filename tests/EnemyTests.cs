@@ -85,27 +85,33 @@ public class EnemyTests
     }
 
     [Fact]
-    public void AFirerBurstsEachSecondAndItsFireKillsOthersButNotItself()
+    public void AFirerBurstsEachSecondAlongItsAimAndItsFireKillsWhatItReaches()
     {
         var player = World.Run();
         var firer = Enemy("Firer");
         var fire = firer.GetComponentInChildren<ParticleSystem>();
+        World.Place(Enemy("BoomberAI"), -6, 61);
         World.Place(player, -3, 58);
         World.Wait(0.5f);
         Assert.False(fire.isPlaying);
-        World.Wait(0.6f);
+        for (int frame = 0; frame < 60 && !fire.isPlaying; frame++) World.Wait(1 / 60f);
         Assert.True(fire.isPlaying);
         Assert.Contains(firer.attack, firer.GetComponent<AudioSource>().oneShots);
         var aim = Host.Find("Aim").transform;
         Assert.Equal(0, aim.forward.y, 3);
         Assert.True(Vector3.Dot(aim.forward, player.transform.position - aim.position) > 0);
-
-        fire.gameObject.SendMessage("OnParticleCollision", firer.gameObject);
-        Assert.False(firer.dead);
-        fire.gameObject.SendMessage("OnParticleCollision", Host.Find("Boomer"));
-        Assert.True(Enemy("Boomer").dead);
-        fire.gameObject.SendMessage("OnParticleCollision", player.gameObject);
+        Assert.False(player.die);
+        World.Wait(0.3f);
         Assert.True(player.die);
+        Assert.False(firer.dead);
+        Assert.False(Enemy("BoomberAI").dead);
+
+        player = World.Run();
+        World.Place(Enemy("BoomberAI"), -3.45f, 60.55f);
+        World.Place(player, -2.2f, 61.8f);
+        World.Wait(1.5f);
+        Assert.True(Enemy("BoomberAI").dead);
+        Assert.True(Host.Find("BoomberAI").GetComponentInChildren<ParticleSystem>().isPlaying);
     }
 
     [Fact]
@@ -228,18 +234,9 @@ public class EnemyTests
         Assert.False(World.Active("Dead"));
         World.Wait(5);
         Assert.Equal(0, Time.timeScale);
-    }
-
-    [Fact]
-    public void AnAdCallbackAlsoEndsTheBonusRound()
-    {
-        World.Level(81, d => d.money = 0);
-        World.Play();
-        Enemy("Firer").NormalDie();
-        new GameObject("AD").AddComponent<Example>().ShowAD(1);
-        World.Wait(0.1f);
-        Assert.Equal(10, World.Data.money);
-        Assert.True(World.Active("RewardEnd2"));
+        World.Tap("RewardAD");
+        Assert.Equal(new[] { 0 }, Example.shown);
+        Assert.Equal(40, World.Data.money);
     }
 
     [Fact]

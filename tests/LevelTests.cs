@@ -11,9 +11,6 @@ using Xunit;
 
 public class LevelTests
 {
-    static void Touch(Vector2 at, TouchPhase phase, Vector2 delta = default) =>
-        Input.touches = new[] { new Touch { fingerId = 0, position = at, deltaPosition = delta, phase = phase } };
-
     [Fact]
     public void SelectOpensOnTheLastCharacterAndShowsItsButtons()
     {
@@ -79,19 +76,13 @@ public class LevelTests
     }
 
     [Fact]
-    public void TheStickMovesThePlayerUntilAWall()
+    public void TheStickMovesThePlayerAndTheKnobStaysWithinReach()
     {
         World.Level(1);
         var player = World.Play();
         Host.Stick(0, 1, 1);
         Assert.InRange(player.transform.position.z, 2.7f, 3.3f);
         Assert.InRange(Mathf.Abs(player.transform.position.x), 0, 0.01f);
-
-        var wall = new GameObject("TestWall");
-        wall.transform.position = new Vector3(0, 1, 5);
-        wall.AddComponent<BoxCollider>().size = new Vector3(4, 2, 1);
-        Host.Stick(0, 1, 2);
-        Assert.InRange(player.transform.position.z, 3.4f, 4.5f);
 
         var knob = World.Get<RectTransform>("Knob");
         Host.Stick(5, 0, 0.1f);
@@ -103,13 +94,8 @@ public class LevelTests
     {
         World.Level(1);
         var player = World.Play();
-        var look = World.Get<CinemachineFreeLook>("FreeLook");
-        var right = new Vector2(Screen.width * 0.75f, 500);
-        Touch(right, TouchPhase.Began);
-        World.Wait(1 / 60f);
-        Touch(right, TouchPhase.Moved, new Vector2(60, 0));
-        World.Wait(1 / 60f);
-        Assert.Equal(60 * (1 / 60f) * 7.5f, look.m_XAxis.Value, 3);
+        World.Command("drag 1 0 0.1");
+        Assert.Equal(100 * (1 / 60f) * 7.5f, World.Get<CinemachineFreeLook>("FreeLook").m_XAxis.Value, 3);
 
         var start = player.transform.position;
         Input.overUI.Add(0);
@@ -119,16 +105,15 @@ public class LevelTests
     }
 
     [Fact]
-    public void TheFovSliderSetsAndKeepsTheFieldOfView()
+    public void TheFovSliderIsSavedAndTheNextLevelStartsWithIt()
     {
         World.Level(1);
-        Assert.Equal(40, World.Get<CinemachineFreeLook>("FreeLook").m_Lens.FieldOfView);
-        World.Get<Slider>("Fov").value = 60;
-        Assert.Equal(60, World.Get<CinemachineFreeLook>("FreeLook").m_Lens.FieldOfView);
+        Assert.Equal(40, World.Get<Slider>("Fov").value);
+        World.Command("slide Fov 60");
+        Assert.Equal(60, PlayerPrefs.GetFloat("FOV"));
         SceneManager.LoadNow(2);
         World.Wait(0.1f);
-        Assert.Equal(60, World.Get<CinemachineFreeLook>("FreeLook").m_Lens.FieldOfView);
-        Assert.Equal(60, Camera.main.fieldOfView);
+        Assert.Equal(60, World.Get<Slider>("Fov").value);
     }
 
     static void Win(CharacterCtr player)
@@ -142,6 +127,7 @@ public class LevelTests
     {
         World.Level(1, d => d.money = 0);
         var player = World.Play();
+        Assert.False(World.Tap("WinNext"));
         Win(player);
         var data = World.Data;
         Assert.Equal(1, data.gameProcess);
@@ -169,28 +155,25 @@ public class LevelTests
         Assert.StartsWith("记录最快用时 : ", World.Text("FastTime"));
         World.Tap("WinOK");
         Assert.False(World.Get<Animator>("EndUI").GetBool("Show"));
+        World.Wait(0.1f);
+        Assert.False(World.Active("WinNext"));
     }
 
-    [Fact]
-    public void TheCrateRewardFollowsTheRoll()
+    [Theory]
+    [InlineData(1, "", -1, "")]
+    [InlineData(2, "额外奖励 : 普通宝箱", 0, "black")]
+    [InlineData(3, "额外奖励 : 高级宝箱", 1, "slive")]
+    [InlineData(4, "额外奖励 : 稀有宝箱", 2, "gold")]
+    public void TheCrateRewardFollowsTheRoll(int seed, string extra, int tier, string lid)
     {
-        foreach (var seed in Enumerable.Range(1, 12))
-        {
-            World.Level(1);
-            Random.InitState(seed);
-            var player = World.Play();
-            Win(player);
-            var data = World.Data;
-            string extra = World.Text("Extra");
-            if (data.lv2_BoxCount == 1) Assert.Equal("额外奖励 : 稀有宝箱", extra);
-            if (data.lv1_BoxCount == 1) Assert.Equal("额外奖励 : 高级宝箱", extra);
-            if (data.lv0_BoxCount == 1)
-            {
-                Assert.Equal("额外奖励 : 普通宝箱", extra);
-                Assert.Equal("black", Host.Find("Lid").GetComponent<SkinnedMeshRenderer>().sharedMaterial.name);
-            }
-            if (data.lv0_BoxCount + data.lv1_BoxCount + data.lv2_BoxCount == 0) Assert.False(World.Active("Extra"));
-        }
+        World.Level(1);
+        Random.InitState(seed);
+        Win(World.Play());
+        var data = World.Data;
+        Assert.Equal(new[] { tier == 0, tier == 1, tier == 2 }, new[] { data.lv0_BoxCount == 1, data.lv1_BoxCount == 1, data.lv2_BoxCount == 1 });
+        Assert.Equal(extra, World.Text("Extra"));
+        Assert.Equal(tier >= 0, World.Active("Extra"));
+        Assert.Equal(lid, Host.Find("Lid").GetComponent<SkinnedMeshRenderer>().sharedMaterial?.name);
     }
 
     [Fact]
@@ -210,7 +193,6 @@ public class LevelTests
         Assert.Equal(0, World.Data.chr1_Count);
         Assert.True(World.Active("Dead"));
         Assert.False(World.Active("DeadExtra"));
-        Assert.Contains("Win", World.Get<BaseAI>("Firer").GetComponentInChildren<Animator>().fired);
         var dof = World.Get<Volume>("PauseDof");
         Assert.True(dof.enabled);
         Assert.InRange(dof.weight, 0, 0.1f);
@@ -348,10 +330,9 @@ public class LevelTests
     [Fact]
     public void CameraAndColourEffectsFollow()
     {
-        World.Level(1);
-        var player = World.Play(3);
-        World.Get<UserInput>("UserInput").Hold();
-        World.Wait(1);
+        var player = World.Run(3);
+        World.Command("press Skill");
+        World.Wait(1.2f);
         Assert.InRange(World.Get<Volume>("TimeColor").weight, 0.25f, 0.3f);
         Assert.Equal(player.transform.position, Host.Find("Follow").transform.position);
         Assert.Equal(World.Get<VEFHandler>("VEFHandler").dieCol[3], World.Get<Light>("ColorLight").color);

@@ -59,8 +59,11 @@ public class LobbyTests
     {
         World.Lobby();
         Save(d => d.lv1_BoxCount = 2);
+        Assert.False(World.Tap("SlotOpen1"));
+        Assert.False(World.Tap("SlotAD1"));
         World.Tap("SlotStart1");
         World.Tap("Tier1_1");
+        Assert.True(World.Active("SlotAD1"));
         var data = World.Data;
         Assert.Equal(1, data.lv1_BoxCount);
         Assert.True(data.pos1_unlockEnable);
@@ -85,6 +88,7 @@ public class LobbyTests
     {
         World.Lobby();
         Save(d => { d.pos2_unlockEnable = true; d.pos2_startTime = DateTime.Now.AddSeconds(20).ToString(); });
+        SceneManager.LoadNow(0);
         World.Wait(0.3f);
         var timer = World.Get<Timer>("Timer2");
         Assert.True(timer.Part[3].transform.GetChild(1).gameObject.activeSelf);
@@ -148,6 +152,8 @@ public class LobbyTests
             d.pos0_unlockEnable = true; d.pos0_startTime = finish.ToString();
             d.pos1_unlockEnable = true; d.pos1_startTime = finish.ToString();
         });
+        SceneManager.LoadNow(0);
+        World.Wait(0.1f);
         World.Tap("SlotAD0");
         Assert.Equal(new[] { 0 }, Example.shown);
         World.Wait(0.3f);
@@ -161,6 +167,7 @@ public class LobbyTests
     {
         World.Lobby();
         Save(d => { d.lv0_BoxCount = 0; d.lv1_BoxCount = 3; d.lv2_BoxCount = 1; });
+        foreach (var slot in "012") World.Tap("SlotStart" + slot);
         World.Wait(0.1f);
         Assert.Equal("普通(0)", World.Text("Tier0_0"));
         Assert.False(World.Get<Button>("Tier0_0").interactable);
@@ -298,7 +305,7 @@ public class LobbyTests
         World.Wait(0.1f);
         World.Tap("Exit");
         Assert.True(Engine.quitRequested);
-        Assert.Equal("onKillProcess", Umeng.Analytics.events.Last());
+        Assert.Equal("onKillProcess", Assert.Single(Umeng.Analytics.events, e => e.StartsWith("onKill")));
     }
 
     [Fact]

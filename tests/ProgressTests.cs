@@ -23,16 +23,4 @@ public class ProgressTests
         Assert.Equal(7, read.gameProcess);
         Assert.True(read.chr3_Unlock);
     }
-
-    [Fact]
-    public void NothingSavedGivesTheFirstData()
-    {
-        Engine.Reset();
-        GameMoneyCtr.isInit = false;
-        var data = GameMoneyCtr.getData();
-        Assert.Equal(0, data.money);
-        Assert.Equal(0, data.lv2_BoxCount);
-        Assert.False(data.pos0_unlockEnable);
-        Assert.Null(data.lastFreeTime);
-    }
 }

@@ -4,7 +4,7 @@ using Xunit;
 
 public class SharedTests
 {
-    class Counter { public int n; }
+    class Counter { }
 
     public class Hud : SingletonPrefabMonoBehaviour<Hud> { }
 
@@ -31,11 +31,9 @@ public class SharedTests
     public void SingletonIsLazyAndFreshAfterRelease()
     {
         var first = Singleton<Counter>.Instance;
-        first.n = 3;
         Assert.Same(first, Singleton<Counter>.Instance);
         Singleton<Counter>.ReleaseInstance();
-        Assert.Equal(0, Singleton<Counter>.Instance.n);
-        Assert.Equal(3, first.n);
+        Assert.NotSame(first, Singleton<Counter>.Instance);
     }
 
     [Fact]

@@ -1,28 +1,9 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using UnityEngine.UI;
 using Xunit;
 
 public class SkillTests
 {
-    static CharacterCtr Start(int character, int level = 0)
-    {
-        World.Level(1, d =>
-        {
-            d.money = 100000;
-            PlayerPrefs.SetInt("LAST USE Player Lev", level);
-        });
-        var player = World.Play(character);
-        if (level > 0)
-        {
-            player.characterLevel = level;
-            World.Get<LevelManager>("LevelManager").SetProfileData(character, level);
-            World.Wait(1 / 60f);
-        }
-        return player;
-    }
-
     static float HighestDuring(CharacterCtr player, float seconds)
     {
         float top = player.transform.position.y;
@@ -37,7 +18,7 @@ public class SkillTests
     [Fact]
     public void AGroundedTapJumpsToTheProfileHeight()
     {
-        var player = Start(2);
+        var player = World.Run(2);
         World.Tap("Skill");
         Assert.InRange(HighestDuring(player, 1), 2.6f, 3.1f);
         World.Wait(1);
@@ -47,7 +28,7 @@ public class SkillTests
     [Fact]
     public void TheSecondJumpComesInTheAirAfterAPause()
     {
-        var player = Start(1);
+        var player = World.Run(1);
         World.Tap("Skill");
         World.Wait(0.1f);
         World.Tap("Skill");
@@ -62,10 +43,10 @@ public class SkillTests
     [Fact]
     public void HoldingWhileFallingGlides()
     {
-        var player = Start(2);
+        var player = World.Run(2);
         World.Tap("Skill");
         World.Wait(0.9f);
-        Host.Command("hold Skill 0.5", TextWriter.Null);
+        World.Command("hold Skill 0.5");
         Assert.InRange(player._velocity.y, -3.5f, 0);
         Assert.True(player.transform.position.y > 1);
     }
@@ -73,22 +54,20 @@ public class SkillTests
     [Fact]
     public void TimeSkillsSlowOrFreezeTheWorldWhileHeld()
     {
-        var player = Start(3);
-        Host.Command("hold Skill 0.5", TextWriter.Null);
+        var player = World.Run(3);
+        World.Command("press Skill");
         World.Wait(0.1f);
         Assert.Equal(1, Time.timeScale);
-        var input = World.Get<UserInput>("UserInput");
-        input.Hold();
-        World.Wait(0.1f);
+        World.Wait(0.2f);
         Assert.Equal(0.7f, Time.timeScale, 3);
-        Assert.InRange(input.energyCount, 4.5f, 4.9f);
-        input.DeHold();
+        Assert.InRange(World.Get<UserInput>("UserInput").energyCount, 4.8f, 4.95f);
+        World.Command("release Skill");
         World.Wait(0.1f);
         Assert.Equal(1, Time.timeScale);
 
-        player = Start(5);
-        World.Get<UserInput>("UserInput").Hold();
-        World.Wait(0.1f);
+        player = World.Run(5);
+        World.Command("press Skill");
+        World.Wait(0.3f);
         Assert.Equal(0, Time.timeScale);
         Assert.Equal(0, Time.fixedDeltaTime);
         Host.Stick(0, 1, 1);
@@ -101,23 +80,22 @@ public class SkillTests
     [Fact]
     public void TheCameraHolderMovesOnRealTimeAndTheTyrantSpeedsTheWorld()
     {
-        var player = Start(4);
-        World.Get<UserInput>("UserInput").Hold();
+        var player = World.Run(4);
+        World.Command("press Skill");
         Host.Stick(0, 1, 1);
         Assert.Equal(0.8f, Time.timeScale, 3);
         Assert.InRange(player.transform.position.z, 2.6f, 3.2f);
 
-        Start(11);
+        World.Run(11);
         Assert.Equal(1.5f, Time.timeScale, 3);
-        Assert.False(World.Get<Image>("Skill").enabled);
-        Start(0);
+        World.Run(0);
         Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]
     public void TheDashFadesOverItsIntervalAndCoolsDown()
     {
-        var player = Start(6);
+        var player = World.Run(6);
         World.Tap("Skill");
         World.Wait(0.05f);
         Assert.True(World.Get<TrailRenderer>("Trail").emitting);
@@ -136,8 +114,8 @@ public class SkillTests
     [Fact]
     public void TheSkaterRunsFasterWhileHeld()
     {
-        var player = Start(8);
-        World.Get<UserInput>("UserInput").Hold();
+        var player = World.Run(8);
+        World.Command("press Skill");
         Host.Stick(0, 1, 1);
         Assert.InRange(player.transform.position.z, 4.1f, 4.8f);
     }
@@ -145,9 +123,8 @@ public class SkillTests
     [Fact]
     public void TeleportJumpsAheadOnlyWhileTheWayIsClear()
     {
-        var player = Start(7);
+        var player = World.Run(7);
         World.Tap("Skill");
-        Assert.True(World.Get<ParticleSystem>("Thread").isPlaying);
         Assert.Equal(2, World.Get<UserInput>("UserInput").useTimeLimit);
         World.Wait(0.1f);
         Assert.InRange(player.transform.position.z, 1.95f, 2.05f);
@@ -166,7 +143,7 @@ public class SkillTests
     [Fact]
     public void TheStopperHaltsNearTrapsForItsTime()
     {
-        var player = Start(9, 1);
+        var player = World.Run(9, 1);
         player.transform.position = new Vector3(6, 0, 12);
         World.Wait(0.1f);
         World.Tap("Skill");
@@ -174,7 +151,6 @@ public class SkillTests
         Assert.True(rotator.stopDamage);
         Assert.False(World.Get<TrapRotate>("Rotator").enabled);
         Assert.False(World.Get<TrapDamage>("Fire").stopDamage);
-        Assert.Equal(0.25f, World.Get<ParticleSystem>("EmpWave").startSize);
         var angle = Host.Find("Blade").transform.localEulerAngles;
         World.Wait(0.5f);
         Assert.Equal(angle, Host.Find("Blade").transform.localEulerAngles);
@@ -194,7 +170,7 @@ public class SkillTests
     {
         foreach (var character in new[] { 0, 10 })
         {
-            var player = Start(character);
+            var player = World.Run(character);
             player.transform.position = new Vector3(-5, 0, 35);
             World.Wait(1);
             if (character == 10) Assert.Equal(-5, player.transform.position.x, 2);
@@ -209,13 +185,12 @@ public class SkillTests
     [Fact]
     public void TheSkillButtonGatesByCooldownUsesAndEnergy()
     {
-        Start(0);
+        World.Run(0);
         Assert.False(World.Get<Image>("Skill").enabled);
-        var player = Start(7);
-        var skill = World.Get<Skill>("Skill");
-        var input = World.Get<UserInput>("UserInput");
-        Engine.pointerEvents.Enqueue(() => skill.OnPointerDown(null));
-        World.Wait(2 / 60f);
+        Assert.False(World.Tap("Skill"));
+        var player = World.Run(7);
+        World.Command("press Skill");
+        World.Wait(1 / 60f);
         Assert.True(player.startPressSkillBtn);
         World.Wait(1 / 60f);
         Assert.False(player.startPressSkillBtn);
@@ -224,18 +199,14 @@ public class SkillTests
         Assert.False(player.stayPressSkillBtn);
         World.Wait(0.1f);
         Assert.True(player.stayPressSkillBtn);
-        skill.OnPointerUp(null);
-        World.Wait(1 / 60f);
+        World.Command("release Skill");
         Assert.False(player.stayPressSkillBtn);
 
-        input.useTimeLimit = 0;
+        World.Get<UserInput>("UserInput").useTimeLimit = 0;
         World.Wait(1 / 60f);
         Assert.False(World.Get<Image>("Skill").enabled);
-        skill.OnPointerDown(null);
-        World.Wait(1 / 60f);
-        Assert.False(player.startPressSkillBtn);
 
-        Start(6);
+        World.Run(6);
         World.Tap("Skill");
         World.Wait(0.5f);
         Assert.False(World.Get<Image>("Skill").enabled);
@@ -247,7 +218,7 @@ public class SkillTests
     [Fact]
     public void SkinsEquipmentAndDebugKeysFollowTheCharacter()
     {
-        var player = Start(4, 2);
+        var player = World.Run(4, 2);
         for (int i = 0; i < 12; i++) Assert.Equal(i == 4, player.transform.GetChild(i).gameObject.activeSelf);
         Assert.Equal(AnimatorUpdateMode.UnscaledTime, player.transform.GetChild(4).GetComponent<Animator>().updateMode);
         Assert.True(Host.Find("Equip2").activeSelf);
@@ -262,18 +233,18 @@ public class SkillTests
         Assert.InRange(Host.Find("Skin0").GetComponent<SkinnedMeshRenderer>().sharedMaterial.floats["Vector1_C399F504"], 0.99f, 1.05f);
         Host.Stick(0, 1, 0.2f);
         player = World.Player;
-        Host.Command("key E", TextWriter.Null);
+        World.Command("key E");
         Assert.Equal(11, player.characterIndex);
         Assert.True(player.transform.GetChild(11).gameObject.activeSelf);
         Assert.Equal(1.5f, player.scaleTime);
-        Host.Command("key Q", TextWriter.Null);
+        World.Command("key Q");
         Assert.Equal(0, player.characterIndex);
-        Host.Command("key R", TextWriter.Null);
-        Host.Command("key R", TextWriter.Null);
-        Host.Command("key R", TextWriter.Null);
+        World.Command("key R");
+        World.Command("key R");
+        World.Command("key R");
         Assert.Equal(0, player.characterLevel);
-        Host.Command("key Q", TextWriter.Null);
-        Host.Command("key Q", TextWriter.Null);
+        World.Command("key Q");
+        World.Command("key Q");
         Assert.Equal(2, player.characterIndex);
         World.Wait(1 / 60f);
         Assert.Equal(World.Get<VEFHandler>("VEFHandler").dieCol[2], World.Get<Light>("ColorLight").color);

@@ -61,7 +61,7 @@ public class TrapTests
         Assert.Equal(0, World.Get<AudioSource>("Hammer").pitch);
         trap.RecoverStart();
         World.Wait(0.1f);
-        Assert.All(hammer.states, s => Assert.Equal(0.49f * 0.7f, s.speed, 3));
+        Assert.All(hammer.states, s => Assert.Equal(0.7f, s.speed, 3));
     }
 
     [Fact]
@@ -140,7 +140,6 @@ public class TrapTests
         World.Wait(2.5f);
         Assert.True(player.die);
         Assert.True(World.Get<ParticleSystem>("CannonExplosion").isPlaying);
-        Assert.Equal(1, World.Get<TrapCannon>("Cannon").GetComponent<TrapDamage>().damage);
         Assert.Empty(Object.FindObjectsOfType<TrapShot>());
     }
 

@@ -30,22 +30,20 @@ static class World
         Host.Run(Host.FrameTime);
     }
 
-    /// <summary>Picks the first level button of the shown character and waits out the fade and countdown.</summary>
-    public static CharacterCtr Play(int character = 0)
+    /// <summary>Taps the character's button and its level's button, and waits out the fade and countdown.</summary>
+    public static CharacterCtr Play(int character = 0, int level = 0)
     {
-        var select = Object.FindObjectOfType<SelectPlayer>();
-        select.characterIndex = character;
-        select.UpdateProfile();
-        Tap("SetPlayer0");
+        Tap(character.ToString());
+        Tap("SetPlayer" + level);
         Wait(4);
         return Player;
     }
 
-    /// <summary>Level 1 running with the character.</summary>
-    public static CharacterCtr Run(int character = 0)
+    /// <summary>Level 1 running with the character at the level, given one use of it.</summary>
+    public static CharacterCtr Run(int character = 0, int level = 0)
     {
-        Level(1);
-        return Play(character);
+        Level(1, d => SelectPlayer.AddPlayer(character, level));
+        return Play(character, level);
     }
 
     public static void Place(Component c, float x, float z)
@@ -57,7 +55,8 @@ static class World
     public static CharacterCtr Player => Object.FindObjectOfType<CharacterCtr>();
     public static GameData Data => GameMoneyCtr.getData();
     public static void Wait(float seconds) => Host.Run(seconds);
-    public static void Tap(string name, float hold = 0) => Host.Tap(Host.Find(name), hold);
+    public static bool Tap(string name, float hold = 0) => Host.Tap(Host.Find(name), hold);
+    public static void Command(string line) => Host.Command(line, System.IO.TextWriter.Null);
     public static T Get<T>(string name) => Host.Find(name).GetComponent<T>();
     public static string Text(string name) => Get<UnityEngine.UI.Text>(name).text;
     public static bool Active(string name) => Host.Find(name).activeInHierarchy;
