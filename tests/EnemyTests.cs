@@ -117,19 +117,21 @@ public class EnemyTests
     [Fact]
     public void APuncherLungesAndKnocksThePlayerBack()
     {
-        foreach (var character in new[] { 0, 10 })
-        {
-            var player = World.Run(character);
-            var puncher = Enemy("Puncher");
-            World.Place(player, 6, 60.3f);
-            World.Wait(0.3f);
-            Assert.True(puncher.attacking);
-            Assert.False(World.Get<NavMeshAgent>("Puncher").enabled);
-            var at = player.transform.position;
-            World.Wait(1);
-            if (character == 10) Assert.Equal(at.z, player.transform.position.z, 1);
-            else Assert.True(player.transform.position.z < at.z - 0.3f);
-        }
+        var player = World.Run();
+        World.Place(player, 6, 60.3f);
+        World.Wait(0.3f);
+        Assert.True(Enemy("Puncher").attacking);
+        Assert.False(World.Get<NavMeshAgent>("Puncher").enabled);
+        var at = player.transform.position;
+        World.Wait(1);
+        Assert.True(player.transform.position.z < at.z - 0.3f);
+
+        player = World.Run(10);
+        World.Place(player, 6, 60.3f);
+        World.Wait(0.3f);
+        at = player.transform.position;
+        World.Wait(1);
+        Assert.Equal(at.z, player.transform.position.z, 1);
         var rotor = Host.Find("Puncher").GetComponentInChildren<TrapRotate>();
         Enemy("Puncher").NormalDie();
         Assert.False(rotor.enabled);

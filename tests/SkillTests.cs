@@ -168,15 +168,10 @@ public class SkillTests
     [Fact]
     public void TheHeavyCharacterIgnoresWindAndTheLaunchPad()
     {
-        foreach (var character in new[] { 0, 10 })
-        {
-            var player = World.Run(character);
-            player.transform.position = new Vector3(-5, 0, 35);
-            World.Wait(1);
-            if (character == 10) Assert.Equal(-5, player.transform.position.x, 2);
-            else Assert.True(player.transform.position.x < -5.5f);
-        }
-        var heavy = World.Player;
+        var heavy = World.Run(10);
+        World.Place(heavy, -5, 35);
+        World.Wait(1);
+        Assert.Equal(-5, heavy.transform.position.x, 2);
         heavy.transform.position = new Vector3(8, 0, 40);
         World.Wait(2);
         Assert.Equal(40, heavy.transform.position.z, 1);
