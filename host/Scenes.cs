@@ -1,6 +1,7 @@
 // The engine's part of the start: the build list and a builder per scene, made as the scripts
 // expect to find them (components, inspector values, references, child orders and names, the
-// persistent listeners left to the inspector and the animation events). Art is blank.
+// persistent listeners left to the inspector, the animation events and the Animator controllers'
+// states that show or hide buttons). Art is blank.
 using System;
 using System.Collections.Generic;
 using System.Linq;
