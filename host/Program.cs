@@ -133,9 +133,8 @@ public static class Host
     {
         if (!Shown(target)) return false;
         var down = target.GetComponent<IPointerDownHandler>();
-        if (target.GetComponent<Button>() != null) { }
-        else if (down != null) Engine.pointerEvents.Enqueue(() => down.OnPointerDown(new PointerEventData(null)));
-        else Touch(target, TouchPhase.Began);
+        if (down != null) Engine.pointerEvents.Enqueue(() => down.OnPointerDown(new PointerEventData(null)));
+        else if (target.GetComponent<Button>() == null) Touch(target, TouchPhase.Began);
         Run(FrameTime);
         return true;
     }

@@ -249,7 +249,6 @@ public static class Scenes
         unlocked.AddComponent<UnlockedPlayerShow>();
         locked.AddComponent<UnlockedPlayerShow>().invert = true;
 
-
         var daily = Obj("EveryDayProcessAdd");
         var dailyAdd = daily.AddComponent<EveryDayProcessAdd>();
         dailyAdd.ani = daily.AddComponent<Animator>();
