@@ -190,7 +190,7 @@ public static class Scenes
             for (int w = 0; w < 4; w++)
             {
                 timer.Part[w] = Ui("Wheel" + w, timer.transform);
-                for (int d = 0; d < 9; d++) Ui("Digit" + d, timer.Part[w].transform);
+                for (int d = 0; d < 10; d++) Ui("Digit" + d, timer.Part[w].transform);
             }
             timer.warn = Label("Warn", timer.transform);
             Obj("Burst", go.transform).AddComponent<ParticleSystem>();

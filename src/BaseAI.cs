@@ -296,6 +296,8 @@ public class BaseAI : MonoBehaviour
     /// </summary>
     public void LaughAt(object args)
     {
+        // The listener stays on a dead enemy that is not destroyed, and its remains do not laugh.
+        if (dead) return;
         animator.SetTrigger("Win");
         laughAtTimer = 1.5f;
         GetComponent<AudioSource>().PlayOneShot(laughAt);

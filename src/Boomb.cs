@@ -22,7 +22,8 @@ public class Boomb : MonoBehaviour
             Expolisive();
         }
 
-        if (randomUnEx > 0.75f)
+        // Counts only while the bomb is live; kinematic means idle in the pool or exploded.
+        if (randomUnEx > 0.75f && !GetComponent<Rigidbody>().isKinematic)
         {
             timer += Time.deltaTime;
             if (timer > 20)

@@ -32,13 +32,13 @@ public class BoxCountShow : MonoBehaviour
         {
             textShow.text = "高级(" + data.lv1_BoxCount + ")";
             btn.interactable = data.lv1_BoxCount > 0;
-            Debug.Log(data.lv0_BoxCount > 0, btn);
+            Debug.Log(data.lv1_BoxCount > 0, btn);
         }
         else
         {
             textShow.text = "稀有(" + data.lv2_BoxCount + ")";
             btn.interactable = data.lv2_BoxCount > 0;
-            Debug.Log(data.lv0_BoxCount > 0, btn);
+            Debug.Log(data.lv2_BoxCount > 0, btn);
         }
     }
 

@@ -148,12 +148,14 @@ public class CharacterCtr : MonoBehaviour
                 // starts from a fresh reference.
                 transform.SetParent(null);
                 isLastFrameHaveItem = false;
+                lastFrameTrans = null;
             }
         }
         else
         {
             transform.parent = null;
             isLastFrameHaveItem = false;
+            lastFrameTrans = null;
         }
     }
 

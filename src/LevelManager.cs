@@ -324,8 +324,8 @@ public class LevelManager : MonoSingleton<LevelManager>
 
     private void NextLevel(object args)
     {
-        // Loads the next build index with no bounds check against the scene count.
-        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+        // After the last build scene this wraps round to the lobby, index 0.
+        SceneManager.LoadScene((SceneManager.GetActiveScene().buildIndex + 1) % SceneManager.sceneCountInBuildSettings);
     }
 
 

@@ -119,8 +119,8 @@ public class SelectPlayer : MonoBehaviour
         gameObject.SetActive(false);
         
         
-        // Money is taken from this copy, and AddPlayer saves its own copy in between; the final
-        // setData writes this copy back after AddPlayer has already saved.
+        // getData hands out the one cached GameData, so AddPlayer's grant lands in this same object
+        // and the final setData keeps it with the money taken.
         GameData data = GameMoneyCtr.getData();
 
         // Only levels 0 to 2 update isBuy and curPrice; any other level keeps whatever the last

@@ -99,8 +99,8 @@ public class Timer : MonoBehaviour
         Part[0].transform.localEulerAngles = new Vector3((hour / 10) * 36, 0, -180);
         PerformaceShow(hour / 10, Part[0].transform);
 
-        // Unlock is allowed once the shown minutes reach 0 and at most 59 seconds are left.
-        if (minutes <= 0)
+        // Unlock is allowed once the shown hours and minutes reach 0.
+        if (minutes <= 0 && hour <= 0)
         {
             GetComponentInParent<Unlocker>().AbleToOpen();
         }
@@ -123,8 +123,8 @@ public class Timer : MonoBehaviour
     /// <param name="parent"></param>
     public void PerformaceShow(int index, Transform parent)
     {
-        // Only children 0 to 8 are switched, so a digit of 9 shows none of them.
-        for (int i = 0; i < 9; i++)
+        // Children 0 to 9 are the ten digits; only the given one is shown.
+        for (int i = 0; i < 10; i++)
         {
             parent.GetChild(i).gameObject.SetActive(i == index);
         }

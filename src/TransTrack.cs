@@ -65,10 +65,9 @@ public class TransTrack : MonoBehaviour
         }
         else
         {
-            // With no hit, both ease toward the camera at 5×deltaTime per frame. finalPos starts
-            // from the already moved position.
+            // With no hit, both ease toward the camera at 5×deltaTime per frame, each from where it was.
             transform.position = Vector3.Lerp(transform.position, Camera.main.transform.position, Time.deltaTime*5);
-            finalPos = Vector3.Lerp(transform.position, Camera.main.transform.position, Time.deltaTime * 5);
+            finalPos = Vector3.Lerp(finalPos, Camera.main.transform.position, Time.deltaTime * 5);
         }
 
         sm.SetVector("Vector3_3639EF89", transform.position);

@@ -81,6 +81,9 @@ public class TrapMove : MonoBehaviour
 				// position; otherwise the direction reverses and the path is walked back.
 				if (moveIndex > moveTo.Count) {
 					if (connect) {
+						// Every waypoint moves along, so the whole path runs again from here.
+						var shift = transform.position - worldMap[0];
+						for (int i = 0; i < worldMap.Count; i++) worldMap[i] += shift;
 						moveIndex = 0;
 						targetPos = transform.position + moveTo[0].localMove;
 						moveIndex++;

@@ -42,8 +42,8 @@ public class Trigger : MonoBehaviour
     private void OnTriggerEnter(Collider other) {
         // The mover is enabled on every entry, even after the egg is collected.
         active.enabled = true;
-		// Reward, save and animation happen only once per level.
-		if (startShow || hasGetEgg) {
+		// Reward, save and animation happen only once per level, and only for the player.
+		if (startShow || hasGetEgg || other.tag != "Player") {
 			return;
 		}
 		PlayerPrefs.SetInt(SceneManager.GetActiveScene().buildIndex+"EGG", 1);

@@ -269,6 +269,14 @@ public class LevelTests
         World.Wait(0.1f);
         World.Tap("Pause");
         Assert.False(World.Active("NextLevel"));
+
+        SceneManager.LoadNow(81);
+        World.Wait(0.1f);
+        World.Play();
+        World.Tap("Pause");
+        World.Tap("NextLevel");
+        World.Wait(0.1f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -293,6 +301,11 @@ public class LevelTests
     {
         World.Level(1);
         var player = World.Play();
+        var enemy = Object.FindObjectOfType<BaseAI>();
+        World.Place(enemy, 4, 10);
+        World.Wait(0.1f);
+        Assert.Equal(0, World.Data.lv2_BoxCount);
+        Object.Destroy(enemy.gameObject);
         player.transform.position = new Vector3(1, 0, 10);
         World.Wait(0.1f);
         Assert.True(World.Active("EggMark"));
@@ -325,6 +338,19 @@ public class LevelTests
         World.Wait(1);
         Assert.True(floor.position.z > -6 + 0.5f);
         Assert.Equal(offset.z, (player.transform.position - floor.position).z, 1);
+
+        // Off the floor and back onto it: landing adds none of the floor's motion meanwhile.
+        player.transform.position += Vector3.up * 3;
+        float step = 0;
+        for (int i = 0; i < 90; i++)
+        {
+            var at = player.transform.position;
+            World.Wait(1 / 60f);
+            var moved = player.transform.position - at;
+            step = System.Math.Max(step, new Vector2(moved.x, moved.z).magnitude);
+        }
+        Assert.InRange(player.transform.position.y - floor.position.y, 0, 1);
+        Assert.InRange(step, 0, 0.05f);
     }
 
     [Fact]

@@ -72,8 +72,7 @@ public class LobbyTests
 
         World.Wait(0.3f);
         var timer = World.Get<Timer>("Timer1");
-        // A wheel has nine digit children; the ninth digit shows none of them.
-        int Digit(int wheel) => Enumerable.Range(0, 9).Where(i => timer.Part[wheel].transform.GetChild(i).gameObject.activeSelf).DefaultIfEmpty(9).Single();
+        int Digit(int wheel) => Enumerable.Range(0, 10).Single(i => timer.Part[wheel].transform.GetChild(i).gameObject.activeSelf);
         Assert.Equal(new[] { 0, 1, 5, 9 }, new[] { Digit(0), Digit(1), Digit(2), Digit(3) });
 
         SceneManager.LoadNow(0);
@@ -87,12 +86,20 @@ public class LobbyTests
     public void TheLastMinuteStillShowsOneMinute()
     {
         World.Lobby();
-        Save(d => { d.pos2_unlockEnable = true; d.pos2_startTime = DateTime.Now.AddSeconds(20).ToString(); });
+        // Slot 1 has two whole hours left, from the start of a second.
+        System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
+        Save(d =>
+        {
+            d.pos2_unlockEnable = true; d.pos2_startTime = DateTime.Now.AddSeconds(20).ToString();
+            d.pos1_unlockEnable = true; d.pos1_startTime = DateTime.Now.AddHours(2).AddSeconds(1).ToString();
+        });
         SceneManager.LoadNow(0);
         World.Wait(0.3f);
         var timer = World.Get<Timer>("Timer2");
         Assert.True(timer.Part[3].transform.GetChild(1).gameObject.activeSelf);
         Assert.DoesNotContain("UIToFinish", World.Get<Animator>("Unlocker2").fired);
+        Assert.True(World.Get<Timer>("Timer1").Part[1].transform.GetChild(2).gameObject.activeSelf);
+        Assert.DoesNotContain("UIToFinish", World.Get<Animator>("Unlocker1").fired);
     }
 
     [Fact]

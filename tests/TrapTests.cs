@@ -24,6 +24,17 @@ public class TrapTests
         World.Wait(0.25f);
         Assert.NotEqual(y, caiDan.position.y);
 
+        // Connected, a path that does not close runs again from its end.
+        var conveyor = new GameObject("Conveyor").AddComponent<TrapMove>();
+        conveyor.moveTo = new System.Collections.Generic.List<MoveData> { new MoveData { localMove = Vector3.right, speed = 2 } };
+        conveyor.connect = true;
+        var caiDanConveyor = new GameObject("CaiDanConveyor").AddComponent<CaiDanMove>();
+        caiDanConveyor.moveTo = new System.Collections.Generic.List<MoveData> { new MoveData { localMove = Vector3.right, speed = 1 } };
+        caiDanConveyor.connect = true;
+        World.Wait(2);
+        Assert.InRange(conveyor.transform.position.x, 1.5f, 2.5f);
+        Assert.InRange(caiDanConveyor.transform.position.x, 1.5f, 2.5f);
+
         var empty = new GameObject("Idle").AddComponent<TrapMove>();
         empty.moveTo = new System.Collections.Generic.List<MoveData>();
         World.Wait(0.1f);
