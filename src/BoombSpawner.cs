@@ -60,8 +60,8 @@ public class BoombSpawner : MonoSingleton<BoombSpawner>
         Vector3 destination = trans.position;
         // Offsets are whole metres within half the area box; Random.Range on ints excludes the
         // upper bound.
-        destination += trans.right * (float)Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.x * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.x * 0.5f));
-        destination += trans.forward * (float)Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.z * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.z * 0.5f));
+        destination += trans.right * Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.x * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.x * 0.5f));
+        destination += trans.forward * Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.z * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.z * 0.5f));
 
         SetFighter(destination);
     }

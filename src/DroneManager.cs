@@ -79,7 +79,7 @@ public class DroneManager : MonoBehaviour
         var trans = transform.GetChild(0).GetChild(Random.Range(0,transform.GetChild(0).childCount));
         Vector3 destination = trans.position;
         // The offset is along the lane's width only, in whole metres.
-        destination += trans.right * (float)Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.x * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.x * 0.5f));
+        destination += trans.right * Random.Range(-(int)(trans.GetComponent<BoxCollider>().size.x * 0.5f), (int)(trans.GetComponent<BoxCollider>().size.x * 0.5f));
         SetFighter(trans.forward, destination, stayTime);
         Debug.Log("SPAWN");
     }

@@ -131,8 +131,7 @@ public class SettingDetailUI : MonoBehaviour
         transform.GetChild(2).GetChild(0).GetChild(2).gameObject.SetActive(false);
         // The last scene in the build never shows the extra death option.
         if (SceneManager.GetActiveScene().buildIndex == SceneManager.sceneCountInBuildSettings-1) return;
-        int deadTime = 0;
-        deadTime = PlayerPrefs.GetInt("DeadTime" + SceneManager.GetActiveScene().buildIndex.ToString(), 0);
+        int deadTime = PlayerPrefs.GetInt("DeadTime" + SceneManager.GetActiveScene().buildIndex.ToString(), 0);
         Debug.Log(deadTime);
         // The extra option appears only on the level right after saved progress, and only after at
         // least three recorded deaths there.

@@ -67,7 +67,7 @@ public class Skill : MonoBehaviour,IPointerDownHandler,IPointerUpHandler
         // cooldown. Example: 3 of 5 uses gives 0.6.
         if (MonoSingleton<UserInput>.Instance.limitTime)
         {
-            rate = (float)MonoSingleton<UserInput>.Instance.useTimeLimit / (float)MonoSingleton<UserInput>.Instance.useTimeLimit_max;
+            rate = (float)MonoSingleton<UserInput>.Instance.useTimeLimit / MonoSingleton<UserInput>.Instance.useTimeLimit_max;
         }
         GetComponent<Image>().fillAmount = rate;
         transform.GetChild(0).GetComponent<Image>().color = active ? Color.white : Color.gray;
