@@ -14,7 +14,7 @@ public class TimeColorDown : MonoBehaviour
     void Update()
     {
         // Weight stays 0 until the game has started and gameTimer exceeds 3.
-        if (MonoSingleton<LevelManager>.Instance.GameStart && MonoSingleton<LevelManager>.Instance.gameTimer > 3)
+        if (MonoSingleton<LevelManager>.Instance.GameStart && MonoSingleton<LevelManager>.Instance.gameTimer > ConstData.startCountDown)
         {
             // Inverse of time scale: timeScale 0.25 gives 0.75, and a pause gives 1.
             final = 1 - Mathf.Clamp01(Time.timeScale);
