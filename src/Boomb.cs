@@ -106,8 +106,8 @@ public class Boomb : MonoBehaviour
     {
         yield return new WaitForSeconds(0.2f);
 
-        var boomers = GetComponentInParent<BoombSpawner>().Fighters;
-        foreach (var f in boomers)
+        var bombs = GetComponentInParent<BoombSpawner>().Fighters;
+        foreach (var f in bombs)
         {
             if (f.enable && Vector3.Distance(f.transform.position, transform.position) < 2f)
             {

@@ -133,10 +133,10 @@ public class CaiDanMove : MonoBehaviour
 			startPos = transform.position;
 		}
 		Debug.DrawLine(startPos + Vector3.up * 0.2f, startPos + moveTo[0].localMove + Vector3.up * 0.2f, Color.yellow);
-		var startPays = startPos;
+		var segmentStart = startPos;
 		for (int i = 0; i < moveTo.Count-1; i++) {
-			startPays += moveTo[i].localMove;
-			Debug.DrawLine(startPays + Vector3.up * 0.2f, startPays+ moveTo[i+1].localMove + Vector3.up * 0.2f, Color.yellow);
+			segmentStart += moveTo[i].localMove;
+			Debug.DrawLine(segmentStart + Vector3.up * 0.2f, segmentStart+ moveTo[i+1].localMove + Vector3.up * 0.2f, Color.yellow);
 		}
 	}
 }

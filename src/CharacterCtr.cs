@@ -618,7 +618,7 @@ public class CharacterCtr : MonoBehaviour
     }
 
 
-    List<TrapDamage> moves = new List<TrapDamage>();
+    List<TrapDamage> stoppedTraps = new List<TrapDamage>();
 
     float deltaTime;
 
@@ -631,19 +631,19 @@ public class CharacterCtr : MonoBehaviour
         RecoverNearTraps();
 
         MonoSingleton<VEFHandler>.Instance.PlayEmpWave(transform.position + Vector3.up, characterLevel);
-        moves.Clear();
+        stoppedTraps.Clear();
         var traps = FindObjectsOfType<TrapDamage>();
         foreach (var trap in traps)
         {
             if (Vector3.Distance(trap.trapCenter.transform.position, transform.position) < stopDistance)
             {
-                moves.Add(trap);
+                stoppedTraps.Add(trap);
             }
         }
 
         stopTimer = stopTime;
 
-        foreach (var item in moves)
+        foreach (var item in stoppedTraps)
         {
             item.stopDamage = true;
             if (item.GetComponent<TrapAnimation>() != null)
@@ -680,7 +680,7 @@ public class CharacterCtr : MonoBehaviour
 
     private void RecoverNearTraps()
     {
-        foreach (var item in moves)
+        foreach (var item in stoppedTraps)
         {
             item.stopDamage = false;
             if (item.GetComponent<TrapAnimation>() != null)

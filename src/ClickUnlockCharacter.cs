@@ -25,10 +25,10 @@ public class ClickUnlockCharacter : MonoBehaviour
             if (touch.phase == TouchPhase.Began)
             {
 
-                RaycastHit hit1;
+                RaycastHit hit;
                 // The ray reaches only layers in mask and only within 100 units. The num check
                 // stops other instances from reacting to this character's tap.
-                if (Physics.Raycast(Camera.main.ScreenPointToRay(touch.position), out hit1, 100f, mask) && num== hit1.transform.GetComponent<ClickUnlockCharacter>().num)
+                if (Physics.Raycast(Camera.main.ScreenPointToRay(touch.position), out hit, 100f, mask) && num== hit.transform.GetComponent<ClickUnlockCharacter>().num)
                 {
                     GameData gameData = GameMoneyCtr.getData();
                     // Null means no unlock has started yet, so no wait applies.

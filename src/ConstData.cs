@@ -10,8 +10,8 @@ public static class ConstData
     public static string PlayGraph = "playGraph";
     public static string PlayFrame = "playFrame";
     /// <summary>
-    /// Despite the names, green is white and red is grey; callers get those colours.
+    /// Label colours for a setting that is on and one that is off.
     /// </summary>
-    public static Color green = Color.white;
-    public static Color red = Color.grey;
+    public static Color onColor = Color.white;
+    public static Color offColor = Color.grey;
 }

@@ -8,12 +8,12 @@ using UnityEngine.Rendering;
 /// </summary>
 public class PaulseDof : MonoBehaviour
 {
-    Volume val;
+    Volume volume;
     float timer;
     float timer2;
     void Start()
     {
-        val = GetComponent<Volume>();
+        volume = GetComponent<Volume>();
         MonoSingleton<MessageCenter>.Instance.AddEventListener(GameLogicEventType.ChooseSetting, PaulseGame);
         MonoSingleton<MessageCenter>.Instance.AddEventListener(GameLogicEventType.StartDofEffect, StartEffect);
         MonoSingleton<MessageCenter>.Instance.AddEventListener(GameLogicEventType.EndDofEffect, RecoverGame);
@@ -25,18 +25,18 @@ public class PaulseDof : MonoBehaviour
         {
             timer -= Time.unscaledDeltaTime;
             // Weight equals the remaining time: 0.4 s left gives 0.4.
-            val.weight = timer;
+            volume.weight = timer;
             if (timer < 0)
             {
-                val.enabled = false;
-                val.weight = 0;
+                volume.enabled = false;
+                volume.weight = 0;
             }
         }
         if (timer2 > 0)
         {
             timer2 -= Time.unscaledDeltaTime;
             // timer2 1.5 gives 0.5. If both timers run, this write wins.
-            val.weight = 1 - timer2 / 3;
+            volume.weight = 1 - timer2 / 3;
         }
     }
 
@@ -49,8 +49,8 @@ public class PaulseDof : MonoBehaviour
 
     void PaulseGame(object arg)
     {
-        val.enabled = true;
-        val.weight = 1;
+        volume.enabled = true;
+        volume.weight = 1;
     }
 
     void RecoverGame(object arg)
@@ -60,8 +60,8 @@ public class PaulseDof : MonoBehaviour
 
     void StartEffect(object arg)
     {
-        val.enabled = true;
-        val.weight = 0;
+        volume.enabled = true;
+        volume.weight = 0;
         timer2 = 3;
     }
 }

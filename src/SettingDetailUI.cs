@@ -100,13 +100,13 @@ public class SettingDetailUI : MonoBehaviour
     void setContent()
     {
         btnCtr.GetComponent<Text>().text = PlayerPrefs.GetInt(ConstData.PlayCtrAudio, 1) == 1 ? "开启" : "关闭";
-        btnCtr.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayCtrAudio, 1) == 1 ? ConstData.green : ConstData.red;
+        btnCtr.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayCtrAudio, 1) == 1 ? ConstData.onColor : ConstData.offColor;
 
         btnMusic.GetComponent<Text>().text = PlayerPrefs.GetInt(ConstData.PlayMusic, 1) == 1 ? "开启" : "关闭";
-        btnMusic.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayMusic, 1) == 1 ? ConstData.green : ConstData.red;
+        btnMusic.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayMusic, 1) == 1 ? ConstData.onColor : ConstData.offColor;
 
         btnAudio.GetComponent<Text>().text = PlayerPrefs.GetInt(ConstData.PlayAudio, 1) == 1 ? "开启" : "关闭";
-        btnAudio.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayAudio, 1) == 1 ? ConstData.green : ConstData.red;
+        btnAudio.GetComponent<Text>().color = PlayerPrefs.GetInt(ConstData.PlayAudio, 1) == 1 ? ConstData.onColor : ConstData.offColor;
 
         btnGraph.GetComponent<Text>().text = PlayerPrefs.GetInt(ConstData.PlayGraph, 1) == 1 ? "高" : "低";
 

@@ -3,12 +3,12 @@ using UnityEngine.Rendering;
 
 public class TimeColorDown : MonoBehaviour
 {
-    Volume val;
+    Volume volume;
     float target;
     float final;
     void Start()
     {
-        val = GetComponent<Volume>();
+        volume = GetComponent<Volume>();
     }
     // Update is called once per frame
     void Update()
@@ -27,11 +27,11 @@ public class TimeColorDown : MonoBehaviour
             {
                 target = Mathf.Lerp(target, final, Time.unscaledDeltaTime * 3);
             }
-            val.weight = target;
+            volume.weight = target;
         }
         else
         {
-            val.weight = 0;
+            volume.weight = 0;
         }
     }
 }

@@ -119,14 +119,14 @@ public class Timer : MonoBehaviour
     /// <summary>
     /// 自动适应倒影
     /// </summary>
-    /// <param name="index"></param>
+    /// <param name="digit"></param>
     /// <param name="parent"></param>
-    public void PerformaceShow(int index, Transform parent)
+    public void PerformaceShow(int digit, Transform parent)
     {
         // Children 0 to 9 are the ten digits; only the given one is shown.
         for (int i = 0; i < 10; i++)
         {
-            parent.GetChild(i).gameObject.SetActive(i == index);
+            parent.GetChild(i).gameObject.SetActive(i == digit);
         }
     }
 }

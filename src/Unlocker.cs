@@ -226,11 +226,11 @@ public class Unlocker : MonoBehaviour
         }
     }
     /// <summary>
-    /// sec is a number of hours. The saved value is the finish time, e.g. tier 2 gives Now + 3h. It
+    /// hours is the wait. The saved value is the finish time, e.g. tier 2 gives Now + 3h. It
     /// is written with ToString and read back with DateTime.Parse, so both depend on the same
     /// culture.
     /// </summary>
-    void SetData(float sec)
+    void SetData(float hours)
     {
         var data = GameMoneyCtr.getData();
         switch (deviceIndex)
@@ -238,17 +238,17 @@ public class Unlocker : MonoBehaviour
             case 0:
                 data.pos0_unlockEnable = true;
                 data.pos0_unlockLev = curUnlockLv;
-                data.pos0_startTime = DateTime.Now.AddHours(sec).ToString();
+                data.pos0_startTime = DateTime.Now.AddHours(hours).ToString();
                 break;
             case 1:
                 data.pos1_unlockEnable = true;
                 data.pos1_unlockLev = curUnlockLv;
-                data.pos1_startTime = DateTime.Now.AddHours(sec).ToString();
+                data.pos1_startTime = DateTime.Now.AddHours(hours).ToString();
                 break;
             case 2:
                 data.pos2_unlockEnable = true;
                 data.pos2_unlockLev = curUnlockLv;
-                data.pos2_startTime = DateTime.Now.AddHours(sec).ToString();
+                data.pos2_startTime = DateTime.Now.AddHours(hours).ToString();
                 break;
         }
         GameMoneyCtr.setData(data);

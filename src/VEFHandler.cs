@@ -124,11 +124,11 @@ public class VEFHandler : MonoSingleton<VEFHandler>
     {
         thread.transform.position = pos;
         thread.transform.forward = dir;
-        var main = thread.shape;
+        var shape = thread.shape;
         // The shape box is offset by half its depth, so it starts at pos and runs along dir.
         // Length 8 gives centre z 4 and depth 8.
-        main.position = new Vector3(0, 0.25f, length * 0.5f);
-        main.scale = new Vector3(0.5f, 0.5f, length);
+        shape.position = new Vector3(0, 0.25f, length * 0.5f);
+        shape.scale = new Vector3(0.5f, 0.5f, length);
         thread.Play();
     }
 }

@@ -244,11 +244,11 @@ public class LobbyTests
         World.Tap("CtrAudio");
         Assert.Equal(0, PlayerPrefs.GetInt(ConstData.PlayCtrAudio, 1));
         Assert.Equal("关闭", World.Text("CtrAudio"));
-        Assert.Equal(ConstData.red, World.Get<Text>("CtrAudio").color);
+        Assert.Equal(ConstData.offColor, World.Get<Text>("CtrAudio").color);
         World.Tap("Music");
         World.Tap("Music");
         Assert.Equal("开启", World.Text("Music"));
-        Assert.Equal(ConstData.green, World.Get<Text>("Music").color);
+        Assert.Equal(ConstData.onColor, World.Get<Text>("Music").color);
 
         Assert.Same(Resources.Load("Pipeline/HighAsset"), GraphicsSettings.renderPipelineAsset);
         Assert.Equal(30, Application.targetFrameRate);
